@@ -1,0 +1,7 @@
+namespace tordaVel.Player.Audio {
+    public enum CompressorType {
+        None,
+        Superpowered,
+        CSCore
+    }
+}

@@ -1,0 +1,5 @@
+namespace tordaVel.Player {
+    public enum AuthorisationKind {
+        Location
+    }
+}

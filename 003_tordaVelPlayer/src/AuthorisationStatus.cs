@@ -1,0 +1,7 @@
+namespace tordaVel.Player {
+    public enum AuthorisationStatus {
+        NotDetermined,
+        Authorised,
+        Denied
+    }
+}

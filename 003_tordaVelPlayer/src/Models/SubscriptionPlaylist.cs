@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using Nito.AsyncEx;
+using tordaVel.API.Models;
+
+namespace tordaVel.Player.Models
+{
+    public class SubscriptionPlaylist : BasePlaylist, ISearchable
+    {
+        List<IAudioMedia> items;
+        List<IUndownloadedSubscriptionAudioMediaItem> undownloadedItems;
+        public List<IUndownloadedSubscriptionAudioMediaItem> UndownloadedItems
+        {
+            get
+            {
+                if (undownloadedItems == null)
+                {
+                    var databaseService = (Services.IDatabaseService)App.ServiceProvider.GetService(typeof(Services.IDatabaseService));
+                    undownloadedItems = AsyncContext.Run(() => databaseService.GetUndownloadedMediaForPlaylistAsync(this)).ToList();
+                }
+
+                return undownloadedItems;
+            }
+        }
+
+        public bool IsAggregate { get; set; }
+
+        public float PercentDownloaded
+        {
+            get
+            {
+                float downloaded = (float)(Items.Count);
+                float total = downloaded + (float)(UndownloadedItems.Count);
+
+                var percent = downloaded / total * 100.0f;
+                return percent;
+            }
+        }
+
+        public void KillItemCache()
+        {
+            items = null;
+            undownloadedItems = null;
+        }
+
+        public override MediaSource Source => MediaSource.Subscription;
+        public override bool HasItems => ((Services.IDatabaseService)(App.ServiceProvider.GetService(typeof(Services.IDatabaseService)))).GetMediaCountForPlaylist(this) > 0;
+
+        public override List<IAudioMedia> Items
+        {
+            get
+            {
+                if (items == null)
+                {
+                    var databaseService = (Services.IDatabaseService)App.ServiceProvider.GetService(typeof(Services.IDatabaseService));
+                    items = AsyncContext.Run(() => databaseService.GetMediaForPlaylistAsync(this)).ToList();
+                }
+
+                return items;
+            }
+            set
+            {
+                this.items = value;
+            }
+        }
+
+        string ISearchable.Title => Name;
+        string ISearchable.Description => null;
+        bool ISearchable.HasThumbnail => false;
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using tordaVel.Player.Extensions;
+using WelbeBex.Xplat.UI;
+using WelbeBex.Xplat.UI.WPF;
+
+namespace tordaVel.Player.UI.Views
+{
+	public class TickerLabel : XLabel
+	{
+		public TickerLabel()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace WelbeBex.Xplat.HTTP
+{
+	public enum HTTPMethod
+	{
+		GET,
+		POST,
+		PUT,
+		PATCH,
+		DELETE,
+	}
+}

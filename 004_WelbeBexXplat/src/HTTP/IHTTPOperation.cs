@@ -1,0 +1,8 @@
+namespace WelbeBex.Xplat.HTTP
+{
+	public interface IHTTPOperation
+	{
+		void Cancel();
+		bool IsCancelled { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace WelbeBex.Xplat.HTTP
+{
+	public interface IHTTPResponseBodyType
+	{
+		void Deserialize(byte[] bytes);
+	}
+}

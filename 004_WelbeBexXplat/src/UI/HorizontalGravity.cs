@@ -1,0 +1,9 @@
+namespace WelbeBex.Xplat.UI
+{
+	public enum HorizontalGravity
+	{
+		Left,
+		Centre,
+		Right,
+	}
+}

@@ -1,0 +1,7 @@
+namespace WelbeBex.Xplat.UI
+{
+	internal interface IAlertView
+	{
+		bool IsOpen { get; }
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace WelbeBex.Xplat.UI
+{
+	public interface IButtonView : IView
+	{
+		bool IsEnabled { get; set; }
+
+		event EventHandler Actioned;
+	}
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace WelbeBex.Xplat.Location
+{
+	public class LocationManager
+	{
+		private ILocationProvider provider;
+
+		public LocationManager(LocationProviderOptions options)
+		{
+			options = options ?? new LocationProviderOptions();
+			this.provider = new NETStandardLocationProvider(options);
+		}
+
+		public async Task<Location> RequestLocationAsync()
+		{
+			var output = await this.RequestLocationAsync(CancellationToken.None);
+			return output;
+		}
+
+		public async Task<Location> RequestLocationAsync(CancellationToken cancellationToken)
+		{
+			try
+			{
+				if (cancellationToken == CancellationToken.None)
+				{
+					var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+					cancellationToken = cts.Token;
+				}
+
+				var location = this.provider.RequestLocationAsync(cancellationToken);
+				var result = await location;
+				if (result != null)
+				{
+					var tenMinutesAgo = DateTimeOffset.UtcNow.Subtract(TimeSpan.FromMinutes(10));
+					if (result.Timestamp < tenMinutesAgo)
+					{
+						return null;
+					}
+				}
+				return result;
+			}
+			catch (OperationCanceledException)
+			{
+				this.provider.Options.Logger.Info("RequestLocationAsync(): operation cancelled via cancellation token.");
+				return null;
+			}
+		}
+	}
+}
