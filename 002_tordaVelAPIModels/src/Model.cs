@@ -13,8 +13,8 @@ namespace tordaVel.API.Models
 		[JsonProperty("extra")]
 		public dynamic Extra => this.extra;
 
-		public string Serialise(AppType appType, UserAgent userAgent) => Serialiser.Serialise(this, appType, userAgent);
+		public string Serialise(AppType appType, UserAgent userAgent = null) => Serialiser.Serialise(this, appType, userAgent);
 		public static object Deserialise(string json, Type modelType, AppType appType, UserAgent userAgent) => Serialiser.Deserialise(json, modelType, appType, userAgent);
-		public static TModel Deserialise<TModel>(string json, AppType appType, UserAgent userAgent) where TModel : Model => Serialiser.Deserialise<TModel>(json, appType, userAgent);
+		public static TModel Deserialise<TModel>(string json, AppType appType, UserAgent userAgent = null) where TModel : Model => Serialiser.Deserialise<TModel>(json, appType, userAgent);
 	}
 }

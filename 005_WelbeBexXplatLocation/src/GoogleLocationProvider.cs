@@ -79,7 +79,7 @@ namespace WelbeBex.Xplat.Location
 
 				var body = new System.Net.Http.StringContent(bodyJSON.ToString(), Encoding.UTF8, "application/json");
 
-				var request = new System.Net.Http.HttpRequestMessage(HttpMethod.Post, "https://www.googleapis.com/geolocation/v1/geolocate?key=" + this.Options.GoogleGeolocationAPIKey);
+				var request = new System.Net.Http.HttpRequestMessage(HttpMethod.Post, this.Options.GoogleGeolocationAPIURL + "?key=" + this.Options.GoogleGeolocationAPIKey);
 				request.Content = body;
 
 				this.Logger.Info("Getting location via Google Geolocation API…");

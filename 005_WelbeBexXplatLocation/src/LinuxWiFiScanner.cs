@@ -37,11 +37,11 @@ namespace WelbeBex.Xplat.Location
 				{
 					foreach (var wifiInterface in wifiInterfaces.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Select((line) => line.Trim()))
 					{
-						var output = Shell.Execute("sudo", $"iw dev \"{wifiInterface.Replace("\"", "")}\" scan", TimeSpan.FromSeconds(10), logger);
 						WiFiNetwork network = null;
 
 						try
 						{
+							var output = Shell.Execute("sudo", $"iw dev \"{wifiInterface.Replace("\"", "")}\" scan", TimeSpan.FromSeconds(10), logger);
 							foreach (var trimmed in output.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
 							{
 								var line = trimmed.Trim();

@@ -23,5 +23,10 @@ namespace WelbeBex.Xplat.Location
 		/// geolocation API key here.
 		/// </summary>
 		public string GoogleGeolocationAPIKey { get; set; }
+
+		/// <summary>
+		/// The address of the Google Maps geolocation API, to which the API key is appended.
+		/// </summary>
+		public string GoogleGeolocationAPIURL { get; set; } = "https://www.googleapis.com/geolocation/v1/geolocate";
 	}
 }

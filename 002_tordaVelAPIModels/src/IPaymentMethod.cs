@@ -1,0 +1,7 @@
+namespace tordaVel.API.Models
+{
+	public interface IPaymentMethod
+	{
+		PaymentMethodType Type { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace tordaVel.API.Models
+{
+	public enum MediaBlobType
+	{
+		OfferImage,
+		ARExperiencePosterImage
+	}
+}

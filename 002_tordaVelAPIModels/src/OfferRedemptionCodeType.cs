@@ -1,0 +1,6 @@
+namespace tordaVel.API.Models
+{
+	public enum OfferRedemptionCodeType
+	{
+	}
+}

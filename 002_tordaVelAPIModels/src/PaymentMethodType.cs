@@ -1,0 +1,7 @@
+namespace tordaVel.API.Models
+{
+	public enum PaymentMethodType
+	{
+		CreditCard
+	}
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace tordaVel.API.Models
+{
+	public class WindowsPlayerUpdateInfo : PlayerUpdateInfo
+	{
+		[JsonProperty("isMandatory"), VisibleTo(AppType.Player)]
+		public bool IsMandatory { get; set; }
+	}
+}
