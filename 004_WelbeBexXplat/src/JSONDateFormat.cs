@@ -1,6 +1,4 @@
 using System.Runtime.Serialization.Json;
-using WelbeBex.Xplat.DataURI;
-using System.Json;
 using System.Dynamic;
 
 namespace WelbeBex.Xplat

@@ -15,8 +15,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using WelbeBex.Xplat.Diagnostics;
-using WelbeBex.Xplat.Threading;
 
 namespace tordaVel.Player.Audio
 {

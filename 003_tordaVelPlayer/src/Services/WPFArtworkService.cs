@@ -29,7 +29,7 @@ namespace tordaVel.Player.Services
                         RenderTransform = new ScaleTransform(1.1, 1.1, source.PixelWidth / 2, source.PixelHeight / 2)
                     };
 
-                    Size size = new Size(source.PixelWidth, source.PixelHeight);
+                    System.Windows.Size size = new System.Windows.Size(source.PixelWidth, source.PixelHeight);
                     canvas.Measure(size);
                     canvas.Arrange(new Rect(size));
 

@@ -1,6 +1,4 @@
 using WelbeBex.Xplat.UI;
-using WelbeBex.Xplat.IOSystem;
-using WelbeBex.Xplat.Collections;
 using System;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;

@@ -258,7 +258,7 @@ namespace tordaVel.Player.Services
 
 
                     // Resize the image if necessary.
-                    var scaledImage = image.ResizedImage(squareSize, squareSize, WelbeBex.Xplat.UI.Image.ResizeMode.ScaleToFill, HorizontalGravity.Centre, VerticalGravity.Centre, Colour.Transparent);
+                    var scaledImage = image.ResizedImage(squareSize, squareSize, WelbeBex.Xplat.UI.Image.ResizeMode.ScaleToFill, HorizontalGravity.Centre, VerticalGravity.Middle, Colour.Transparent);
                     cancellationToken.ThrowIfCancellationRequested();
 
 

@@ -7,5 +7,8 @@ namespace WelbeBex.Xplat.UI
 		Progress,
 		Success,
 		Failure,
+		Warning,
+		DismissOnAction, // Closes on any of its buttons
+		DismissOnPrimaryAction, // Closes on its primary button only
 	}
 }

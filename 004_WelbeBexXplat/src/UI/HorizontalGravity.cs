@@ -5,5 +5,7 @@ namespace WelbeBex.Xplat.UI
 		Left,
 		Centre,
 		Right,
+
+		Center = Centre,
 	}
 }

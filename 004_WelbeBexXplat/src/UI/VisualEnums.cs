@@ -24,6 +24,12 @@ namespace WelbeBex.Xplat.UI
         AspectFit,
         AspectFill,
         ExactFit,
+
+        // The same modes under their Android names
+        Default = None,
+        Fill = ExactFit,
+        CenterInside = AspectFit,
+        CenterCrop = AspectFill,
     }
 
     public enum LineTruncation

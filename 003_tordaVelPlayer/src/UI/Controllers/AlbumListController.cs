@@ -9,7 +9,6 @@ using tordaVel.Player.UI;
 
 using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
-using WelbeBex.Xplat.Input;
 using System.Runtime.CompilerServices;
 
 namespace tordaVel.Player.UI.Controllers

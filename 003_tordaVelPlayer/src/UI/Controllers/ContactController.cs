@@ -9,7 +9,6 @@ using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 
-using Application = WelbeBex.Xplat.UI.Application;
 
 #nullable enable
 

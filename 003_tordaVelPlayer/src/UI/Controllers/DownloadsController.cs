@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using WelbeBex.Graphics.Icons.FontAwesome;
 using WelbeBex.Xplat;
 using WelbeBex.Xplat.Location;
 using WelbeBex.Xplat.UI;

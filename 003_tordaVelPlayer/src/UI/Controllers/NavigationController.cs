@@ -26,7 +26,7 @@ namespace tordaVel.Player.UI.Controllers
     /// View Controller that keeps a stack of View Controllers and manages pushing,
     /// popping and showing the topmost View Controller's view.
     /// </summary>
-    public class NavigationController : ViewController, INavigationController
+    public class NavigationController : ViewController
     {
         readonly ObservableCollection<ViewController> viewControllers = new ObservableCollection<ViewController>();
 

@@ -1,5 +1,4 @@
 using WelbeBex.Xplat.UI;
-using WelbeBex.Xplat.UI.Controls;
 
 namespace tordaVel.Player.UI.Controllers
 {

@@ -6,7 +6,6 @@ using Nito.AsyncEx;
 using tordaVel.Player.Models;
 using tordaVel.Player.UI.Views;
 using WelbeBex.Xplat.UI;
-using WelbeBex.Xplat.UI.Controls;
 
 namespace tordaVel.Player.UI.Controllers
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using tordaVel.Player.Models;
 using tordaVel.Player.UI.Views;
-using WelbeBex.Xplat.FontAwesome;
 using WelbeBex.Xplat.UI;
 
 namespace tordaVel.Player.UI.Controllers

@@ -37,7 +37,7 @@ namespace tordaVel.Player.UI.Views
 
 		// After the label is attached to the grid it is laid out with the wrong offset,
 		// so copy the text label's margin to keep it aligned with the first column.
-		protected override Size ArrangeOverride(Size arrangeBounds)
+		protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeBounds)
 		{
 			var result = base.ArrangeOverride(arrangeBounds);
 			TrackCountLabel.Margin = TextLabel.AsNative().Margin;

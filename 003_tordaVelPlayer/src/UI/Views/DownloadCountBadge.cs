@@ -23,7 +23,7 @@ namespace tordaVel.Player.UI.Views
 			TextColour = Colour.White;
 			Font = BrandFont.ProximaNovaBold(14f);
 
-			HorizontalGravity = HorizontalGravity.Centered;
+			HorizontalGravity = HorizontalGravity.Center;
 			VerticalGravity = VerticalGravity.Middle;
 
 			ConfigureDefaultsNative();

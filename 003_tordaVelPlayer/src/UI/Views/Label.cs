@@ -3,7 +3,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using Unidecode.NET;
 using WelbeBex.Xplat.UI;
-using WelbeBex.Xplat.UI.Input;
 using WelbeBex.Xplat.UI.WPF;
 
 namespace tordaVel.Player.UI.Views

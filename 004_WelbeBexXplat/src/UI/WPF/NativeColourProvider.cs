@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Media;
-using Colour = WelbeBex.Graphics.Colour;
 
 namespace WelbeBex.Xplat.UI.WPF
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Colour = WelbeBex.Graphics.Colour;
 
 namespace WelbeBex.Xplat.UI.WPF
 {
@@ -84,6 +83,7 @@ namespace WelbeBex.Xplat.UI.WPF
         public BitmapSource CreateImageAtScale(BitmapSource sourceImage, float scale)
         {
             var dpi = 96.0 * scale;
+            sourceImage = new FormatConvertedBitmap(sourceImage, PixelFormats.Bgra32, null, 0); // The copy below is of 32-bit pixels
 
             var width = sourceImage.PixelWidth;
             var height = sourceImage.PixelHeight;
@@ -211,6 +211,19 @@ namespace WelbeBex.Xplat.UI.WPF
                 writeable.WritePixels(new Int32Rect(0, 0, transformer.PixelWidth, transformer.PixelHeight), resultPixels, resultStride, x, y);
 
                 result = writeable;
+            }
+            else if (mode == Image.ResizeMode.ScaleToFill)
+            {
+                var ratio = Math.Max(ratioX, ratioY);
+                var transformer = new TransformedBitmap(image, new ScaleTransform(ratio, ratio));
+
+                // Keep the side of the overflow that the gravity names
+                var overflowX = Math.Max(transformer.PixelWidth - desiredSize.Width, 0);
+                var overflowY = Math.Max(transformer.PixelHeight - desiredSize.Height, 0);
+                var x = horizontalGravity == HorizontalGravity.Left ? 0 : horizontalGravity == HorizontalGravity.Right ? overflowX : overflowX / 2;
+                var y = verticalGravity == VerticalGravity.Top ? 0 : verticalGravity == VerticalGravity.Bottom ? overflowY : overflowY / 2;
+
+                result = new CroppedBitmap(transformer, new Int32Rect(x, y, Math.Min(desiredSize.Width, transformer.PixelWidth), Math.Min(desiredSize.Height, transformer.PixelHeight)));
             }
             else
             {

@@ -83,5 +83,21 @@ namespace WelbeBex.Xplat.UI.WPF
 
             return descendants;
         }
+
+        /// <summary>
+        /// Put the element in the given row of the grid that holds it
+        /// </summary>
+        public static void SetRow(this UIElement element, int row)
+        {
+            System.Windows.Controls.Grid.SetRow(element, row);
+        }
+
+        /// <summary>
+        /// Put the element in the given column of the grid that holds it
+        /// </summary>
+        public static void SetColumn(this UIElement element, int column)
+        {
+            System.Windows.Controls.Grid.SetColumn(element, column);
+        }
     }
 }

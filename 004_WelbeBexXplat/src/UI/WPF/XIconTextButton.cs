@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using WelbeBex.ImageDownloading.Loader;
 
 namespace WelbeBex.Xplat.UI.WPF
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using WelbeBex.ImageDownloading.Loader;
 
 namespace WelbeBex.Xplat.UI.WPF
 {

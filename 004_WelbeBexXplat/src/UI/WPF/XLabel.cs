@@ -23,7 +23,7 @@ namespace WelbeBex.Xplat.UI.WPF
             this.MaximumLines = 1;
         }
 
-        protected override Size ArrangeOverride(Size arrangeBounds)
+        protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeBounds)
         {
             var maxHeight = this.MaximumLines * (this.font.Size.Value * this.font.Typeface.FontFamily.LineSpacing);
             

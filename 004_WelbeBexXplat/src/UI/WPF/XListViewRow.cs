@@ -94,7 +94,7 @@ namespace WelbeBex.Xplat.UI.WPF
 			this.Background = (System.Windows.Media.SolidColorBrush)BackgroundColour;
 		}
 
-		protected override Size ArrangeOverride(Size arrangeBounds)
+		protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeBounds)
 		{
 			var hasImage = ImageView.Image != null;
 			var hasText = !String.IsNullOrWhiteSpace(TextLabel.Text);
