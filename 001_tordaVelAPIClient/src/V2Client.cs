@@ -451,6 +451,7 @@ namespace tordaVel.API.Client
             }
 
             var httpResponse = await this.restClient.GetAsync(new Uri(this.BaseURL.AbsoluteUri + $"clients/{clientID}/logo-{((type == ClientLogoType.Light) ? "light" : "dark")}{queryString}"), requestContext?.CancellationToken ?? CancellationToken.None);
+            httpResponse.EnsureSuccessStatusCode();
 
             var data = await httpResponse.Content.ReadAsStreamAsync();
 

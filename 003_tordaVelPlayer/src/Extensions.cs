@@ -1,6 +1,11 @@
 using Microsoft.Extensions.Logging;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace tordaVel.Player
@@ -92,5 +97,113 @@ namespace tordaVel.Player
 
         public string Output { get; }
         public string Error { get; }
+    }
+
+    public static class UtilityExtensions
+    {
+        static readonly Random random = new Random();
+
+        /// <summary>
+        /// The value within the range of min and max, whichever of the two is the larger.
+        /// </summary>
+        public static float Clamp(this float value, float min, float max) => min > max ? Math.Clamp(value, max, min) : Math.Clamp(value, min, max);
+        public static double Clamp(this double value, double min, double max) => min > max ? Math.Clamp(value, max, min) : Math.Clamp(value, min, max);
+        public static int Clamp(this int value, int min, int max) => min > max ? Math.Clamp(value, max, min) : Math.Clamp(value, min, max);
+        public static TimeSpan Clamp(this TimeSpan value, TimeSpan min, TimeSpan max) => TimeSpan.FromTicks(value.Ticks.Clamp(min.Ticks, max.Ticks));
+        static long Clamp(this long value, long min, long max) => min > max ? Math.Clamp(value, max, min) : Math.Clamp(value, min, max);
+
+        /// <summary>
+        /// Whether two volumes (0 to 1) are too close to hear apart.
+        /// </summary>
+        public static bool IsSameVolume(this float volume, float otherVolume) => Math.Abs(volume - otherVolume) < 0.001f;
+
+        public static IEnumerable<T> Filter<T>(this IEnumerable<T> items, Func<T, bool> predicate) => items.Where(predicate);
+
+        public static IEnumerable<TResult> Map<T, TResult>(this IEnumerable<T> items, Func<T, TResult> selector) => items.Select(selector);
+
+        /// <summary>
+        /// The items in a random order.
+        /// </summary>
+        public static IEnumerable<T> Shuffled<T>(this IEnumerable<T> items)
+        {
+            var shuffled = items.ToList();
+            lock (random)
+            {
+                for (var i = shuffled.Count - 1; i > 0; i--)
+                {
+                    var j = random.Next(i + 1);
+                    (shuffled[i], shuffled[j]) = (shuffled[j], shuffled[i]);
+                }
+            }
+            return shuffled;
+        }
+
+        /// <summary>
+        /// Creates the directory if it isn't there, and gives its path.
+        /// </summary>
+        public static string EnsureDirectory(this DirectoryInfo directory)
+        {
+            directory.Create();
+            return directory.FullName;
+        }
+
+        /// <summary>
+        /// The string as it sorts and groups: without accents, leading and trailing blanks or leading punctuation, in upper case.
+        /// </summary>
+        public static string ComparableString(this string value)
+        {
+            var decomposed = (value ?? "").Normalize(NormalizationForm.FormD);
+            var comparable = new StringBuilder();
+            foreach (var character in decomposed)
+            {
+                if (CharUnicodeInfo.GetUnicodeCategory(character) != UnicodeCategory.NonSpacingMark)
+                    comparable.Append(character);
+            }
+            return comparable.ToString().Normalize(NormalizationForm.FormC).Trim().TrimStartWhere(c => !char.IsLetterOrDigit(c)).ToUpperInvariant();
+        }
+
+        /// <summary>
+        /// The index letter of a comparable string: its first letter from A to Z, or '#' for anything else.
+        /// </summary>
+        public static char ComparableChar(this string comparableString) => comparableString.Length > 0 && comparableString[0] >= 'A' && comparableString[0] <= 'Z' ? comparableString[0] : '#';
+
+        /// <summary>
+        /// Compares strings as people read them: case aside, and numbers in them by their value ("Track 2" before "Track 10").
+        /// </summary>
+        public static int NaturalCompareTo(this string value, string other)
+        {
+            value = value ?? "";
+            other = other ?? "";
+            int i = 0, j = 0;
+            while (i < value.Length && j < other.Length)
+            {
+                if (char.IsDigit(value[i]) && char.IsDigit(other[j]))
+                {
+                    var startI = i;
+                    var startJ = j;
+                    while (i < value.Length && char.IsDigit(value[i])) i++;
+                    while (j < other.Length && char.IsDigit(other[j])) j++;
+                    var numberI = value.Substring(startI, i - startI).TrimStart('0');
+                    var numberJ = other.Substring(startJ, j - startJ).TrimStart('0');
+                    var compared = numberI.Length != numberJ.Length ? numberI.Length.CompareTo(numberJ.Length) : string.CompareOrdinal(numberI, numberJ);
+                    if (compared != 0) return compared;
+                }
+                else
+                {
+                    var compared = char.ToUpperInvariant(value[i]).CompareTo(char.ToUpperInvariant(other[j]));
+                    if (compared != 0) return compared;
+                    i++;
+                    j++;
+                }
+            }
+            return (value.Length - i).CompareTo(other.Length - j);
+        }
+
+        static string TrimStartWhere(this string value, Func<char, bool> trim)
+        {
+            var start = 0;
+            while (start < value.Length && trim(value[start])) start++;
+            return value.Substring(start);
+        }
     }
 }

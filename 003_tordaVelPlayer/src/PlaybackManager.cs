@@ -11,7 +11,6 @@ using tordaVel.API.Models;
 using tordaVel.Player.Audio;
 using tordaVel.Player.Models;
 using tordaVel.Player.Services;
-using tordaVel.Resx.Strings;
 
 namespace tordaVel.Player
 {

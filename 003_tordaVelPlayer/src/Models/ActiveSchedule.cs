@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Logging;
-using tordaVel.Extensions;
-using API = tordaVel.API.Models;
 
 namespace tordaVel.Player.Models
 {
+	using API = tordaVel.API.Models;
+
 	public class ActiveSchedule : APIBackedModel<ActiveSchedule, API.ActiveSchedule>
 	{
 		public ActiveSchedule(API.ActiveSchedule apiModel) : base(apiModel)

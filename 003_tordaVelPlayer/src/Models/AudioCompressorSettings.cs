@@ -1,6 +1,5 @@
 using tordaVel.Player.Audio;
 using tordaVel.Player.Services;
-using tordaVel.Extensions;
 using System.Linq;
 
 namespace tordaVel.Player.Models

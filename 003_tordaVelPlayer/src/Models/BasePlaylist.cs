@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using tordaVel.Player.Player;
 using SQLite;
 
 namespace tordaVel.Player.Models

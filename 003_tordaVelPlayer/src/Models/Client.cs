@@ -1,4 +1,5 @@
 using System;
+using tordaVel.API.Models;
 
 namespace tordaVel.Player.Models
 {

@@ -10,7 +10,7 @@ namespace tordaVel.Player.Models
 		{
 		}
 
-		public NowPlayingPlaylist(string name, IEnumerable<IAudioMedia> items, bool inRepeatMode, bool inShuffleMode, bool includeFavourites) 
+		public NowPlayingPlaylist(string name, IEnumerable<IAudioMedia> items, bool inRepeatMode, bool inShuffleMode = false, bool includeFavourites = false) 
 			: base(new DynamicPlaylist(NowPlayingPlaylistKey, name, RemoveSkipped(items)))
 		{
 			IsInRepeatMode = inRepeatMode;

@@ -46,7 +46,7 @@ namespace tordaVel.Player.Models
                                 }
                             }
                         }
-                        this.media = dict.Values.Select(i => i).ToList();
+                        this.media = dict.Values.Select(i => (IAudioMedia)i).ToList();
                     });
                 }
 

@@ -1,8 +1,5 @@
 using System.Linq;
-using IconFonts;
 using tordaVel.API;
-using tordaVel.Extensions;
-using tordaVel.Graphics.Icons;
 using Microsoft.Extensions.Logging;
 
 namespace tordaVel.Player.Models

@@ -1,4 +1,3 @@
-using tordaVel.Player.Player;
 using System.Collections.Generic;
 
 namespace tordaVel.Player.Models

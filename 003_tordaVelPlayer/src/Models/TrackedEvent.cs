@@ -20,7 +20,7 @@ namespace tordaVel.Player.Models
 			Timestamp = DateTimeOffset.UtcNow;
 		}
 
-		public EventType Type { get => APIModel.Type; set => APIModel.Type = value; }
+		public EventType Type { get => (EventType)APIModel.Type; set => APIModel.Type = (API.Models.TrackedEvent.EventType)value; }
 		public string Data { get => APIModel.Data; set => APIModel.Data = value; }
 		public DateTimeOffset Timestamp { get => APIModel.Timestamp; set => APIModel.Timestamp = value; }
 	}

@@ -10,6 +10,11 @@ using Newtonsoft.Json.Linq;
 using tordaVel.API.Client;
 using tordaVel.API.Models;
 using tordaVel.Player.Models;
+using License = tordaVel.API.Models.License;
+using Subscription = tordaVel.API.Models.Subscription;
+using Store = tordaVel.API.Models.Store;
+using PlayerConfiguration = tordaVel.API.Models.PlayerConfiguration;
+using TrackedEvent = tordaVel.API.Models.TrackedEvent;
 
 namespace tordaVel.Player.Services
 {
@@ -27,10 +32,11 @@ namespace tordaVel.Player.Services
 
         #region Lifecycle
 
-        public APIClient(ILogger<APIClient> log, IApplication application, IHardwareInfo hardware, IPlatformService platform) 
-            : base(new Uri("https://v2.api.music-service.example"), AppType.TordaVelPlayer)
+        public APIClient(ILogger<APIClient> log, IApplication application, IHardwareInfo hardware, IPlatformService platform, ISettingsService settings) 
+            : base(settings.APIBaseURL, AppType.TordaVelPlayer)
         {
             Log = log;
+            Settings = settings;
             UserAgent = API.Models.UserAgent.Parse(application.UserAgent(hardware, platform)) ?? UserAgent;
         }
 
@@ -50,7 +56,9 @@ namespace tordaVel.Player.Services
 
         public async Task<DateTimeOffset> GetServerTimestampAsync(CancellationToken cancellationToken)
         {
-            var apiClient = new V2Client(new Uri("http://v2.api.music-service.example"), AppType.TordaVelPlayer);
+            // The clock check goes over plain HTTP: a clock that is far off fails the certificate checks of HTTPS.
+            var plainURL = new UriBuilder(Settings.APIBaseURL) { Scheme = Uri.UriSchemeHttp, Port = Settings.APIBaseURL.IsDefaultPort ? -1 : Settings.APIBaseURL.Port };
+            var apiClient = new V2Client(plainURL.Uri, AppType.TordaVelPlayer);
             var apiDate = await apiClient.GetServerTimestampAsync(GetContext(cancellationToken)).ConfigureAwait(false);
             return apiDate.Value;
         }

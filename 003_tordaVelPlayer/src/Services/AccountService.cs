@@ -45,61 +45,21 @@ namespace tordaVel.Player.Services {
             settings.Password = appPassword;
 
             if (authenticating) {
-
-                // If tordaVel has been linked to a store's default username and password here in the app code, use it instead of a user-specified username and password
-                if (Guid.TryParse(appUsername, out Guid _) && !string.IsNullOrWhiteSpace(appPassword)) {
-                    settings.TordaVelUsername = appUsername;
-                    settings.TordaVelPassword = appPassword;
-#pragma warning disable CA2252 // This API requires opting into preview features
-                    var stateChangeSubscription = API.OnAuthenticationStateChanged.Subscribe(async args => {
-                        switch (args.Event) {
-                            case AuthenticationEvent.LogInAttempted:
-                                if (args.Exception == null) {
-                                    Log.Info("API authentication attempted for licensed store. Saving authentication attempt data...");
-                                    var authenticationAttempt = await CreateLoginAttemptAsync(settings.TordaVelUsername, settings.TordaVelPassword, settings.DeviceID);
-                                    if (authenticationAttempt != null) {
-                                        try {
-                                            Log.Info($"Looking up user with username '{settings.TordaVelUsername}'...");
-                                            User = LocalUser.FromUsername(settings.TordaVelUsername);
-                                            
-                                            if (User == null) {
-                                                Log.Info("Looked up user not found. Attempting to save a new user to the database...");
-                                                User = new tordaVel.Player.Models.APIBackedUser(new tordaVel.API.Models.User() { Role = Role.Reporter, Username = settings.TordaVelUsername, PasswordHash = settings.TordaVelPassword });
-                                            }
-                                            else{
-                                                Log.Info($"Found Username={User.Username}, ID={User.ID}.");
-                                            }
-                                        }
-                                        catch (Exception exc) {
-                                            Log.Error($"Failed to create new user with username '{settings.TordaVelUsername}'. Check exception.", exc);
-                                        }
-                                    }
-                                }
-                                break;
-                            default:
-                                Log.Info($"Authentication state changed, args.Event={args.Event}, args.Exception={args.Exception}.");
-                                break;
-                        }
-
-                    });
-#pragma warning restore CA2252 // This API requires opting into preview features
-
-                }
-                else{
                     var authenticationAttempt = await CreateLoginAttemptAsync(appUsername, appPassword, settings.DeviceID);
                     if (authenticationAttempt != null) {
                         // Setting username & password is what authenticates the API
-                        if (API.SetCredentials(username: appUsername, password: appPassword)) {
+                        API.BindCredentials(appUsername, appPassword);
+                        AuthenticationToken = await API.GenerateClientUserAuthenticationTokenAsync(appUsername, appPassword, cancellationToken);
+                        if (AuthenticationToken != null) {
 
-                            authenticationAttempt.OccurredDate = DateTimeOffset.Now;
+                            authenticationAttempt.Timestamp = DateTimeOffset.Now;
                             authenticationAttempt.Successful = true;
                             await UpdateLoginAttemptAsync(authenticationAttempt);
                         }
                         else {
                             
-                            authenticationAttempt.OccurredDate = DateTimeOffset.Now;
+                            authenticationAttempt.Timestamp = DateTimeOffset.Now;
                             authenticationAttempt.Successful = false;
-                            authenticationAttempt.FailureReasonCode = FailureReasonCode.Unknown;
                             await UpdateLoginAttemptAsync(authenticationAttempt);
 
                             return new AccountLoadResult("Couldn't authenticate. Check your username and password.");
@@ -109,14 +69,13 @@ namespace tordaVel.Player.Services {
                         // Assume APIException with FailureReasonCode==NoHealthyConnection because no login attempt was even made
                         return new AccountLoadResult("Couldn't authenticate. Check your internet connection.");
                     }
-                }
             }
             
             // Until the player is freshly installed, minApplicationVersion will be set because the last version that it was started with was captured.
             // This can lead the server to deny connectivity for removing the (freshly-installed) player from a device with no connectivity.
-            var deviceUnregistered = settings.MinApplicationVersion != null && !new Version(this.Application.Version).IsGreaterOrEqualTo(settings.MinApplicationVersion?.ToString());
+            var deviceUnregistered = settings.MinApplicationVersion != null && !this.Application.Version.IsGreaterOrEqualTo(settings.MinApplicationVersion?.ToString());
 
-            var needsRefresh = deviceUnregistered || (settings.ClientBackgroundImageUri != null && settings.ClientBackgroundImageData == null) || (settings.ClientLogoImageUri != null && settings.ClientLogoImageData == null);
+            var needsRefresh = deviceUnregistered || (settings.ClientLogoImageUri != null && settings.ClientLogoImageData == null);
 
             bool reload;
             do {
@@ -127,7 +86,7 @@ namespace tordaVel.Player.Services {
                     // Try the API
                     try {
                         Log.Info("Attempting to load user via the API...");
-                        User = await this.API.GetUserForDeviceAsync(settings.DeviceID, cancellationToken);
+                        User = new User(await this.API.GetClientUserWithCredentialsAsync(appUsername, appPassword, cancellationToken));
                         Log.Info("User loaded via the API.");
                         User.ToLocalStorage();
                     }
@@ -136,7 +95,7 @@ namespace tordaVel.Player.Services {
 
                         try {
                             // Try locally
-                            User = APIBackedModel<User, API.Models.User>.FromLocalStorage();
+                            User = APIBackedModel<User, API.Models.ClientUser>.FromLocalStorage();
                             if (User == null) {
                                 Log.Warning("User load via locally-stored data unsuccessful.");
                             }
@@ -154,10 +113,11 @@ namespace tordaVel.Player.Services {
 
                 foreach (var load in new Func<Task>[] {
                     async () => {
-                        Log.Info("Attempting to load client via the API...");
-                        Client = await this.API.GetClientForDeviceAsync(settings.DeviceID, cancellationToken);
-                        Log.Info("Client loaded via the API.");
-                        Client.ToLocalStorage();
+                        Log.Info("Taking the client from the user...");
+                        Client = User?.APIModel.Client == null ? null : User.Client;
+                        Log.Info($"Client loaded: {Client != null}.");
+                        Client?.ToLocalStorage();
+                        await Task.CompletedTask;
                     },
                     async () => {
                         try {
@@ -201,9 +161,21 @@ namespace tordaVel.Player.Services {
                     async () => {
                         try {
                             Log.Info("Attempting to load licence via the API...");
-                            License = await this.API.GetLicenseForDeviceAsync(settings.DeviceID, cancellationToken);
-                            Log.Info("Licence loaded via the API.");
-                            License.ToLocalStorage();
+                            var apiLicense = await this.API.GetLicenseForDeviceAsync(settings.DeviceID, cancellationToken);
+                            if (apiLicense == null) {
+                                Log.Error("No licence found for this device.");
+                                ClearStoredLicense();
+                            }
+                            else {
+                                Log.Info("Licence loaded via the API.");
+                                License = new License(apiLicense);
+                                License.ToLocalStorage();
+                            }
+                        }
+                        catch (APIException exception) {
+                            // The API answered, and refused this device a licence: no stored licence stands in for it.
+                            Log.Error("The API refused a licence for this device.", exception);
+                            ClearStoredLicense();
                         }
                         catch (Exception exception) {
                             Log.Warning("Error loading licence via the API, so trying via locally-stored data...", exception);
@@ -283,82 +255,27 @@ namespace tordaVel.Player.Services {
                     await load();
                 }
 
-                // Mandatory minimum app version set on remote API?
-                if (Store?.APIModel?.MinAppVersion != null) {
+                // Authenticate the API with the username and password used if not authenticated yet
+                if (AuthenticationToken == null) {
                     try {
-                        settings.MinApplicationVersion = new Version(Store.APIModel.MinAppVersion);
-                        Log.Info($"Minimum app version set remotely: {settings.MinApplicationVersion}.");
+                        API.BindCredentials(appUsername, appPassword);
+                        AuthenticationToken = await API.GenerateClientUserAuthenticationTokenAsync(appUsername, appPassword, cancellationToken);
+                        reload = AuthenticationToken != null;
                     }
                     catch (Exception exc) {
-                        Log.Warning("Remote min app version mismatch:", exc);
-                    }
-                }
-
-                // Authenticate the API with the store's UDID if not authenticated yet
-                if (API.AuthenticationToken == null || Store?.APIModel?.UDID == null) {
-                    // Authenticate API if a store with a UDID is found and API isn't authenticated yet (which would indicate as least the username was wrong)
-                    if (API.AuthenticationToken == null && Store?.APIModel?.UDID != null) {
-                        // 1. Try the store's UDID and then the device ID
-                        var credentials = new[] { ("username", Store.APIModel.UDID), ("password", settings.DeviceID) };
-                        var credentialPairIndex = 0;
-                        while (credentialPairIndex < 2) {
-                            var credentialPair = credentials[credentialPairIndex];
-                            Log.Info($"Trying to set credentials with stored store UDID or device ID as '{credentialPair.Item1}'...");
-
-                            var apiCredentialsStatus = (API as API30).SetCredentialsStatus(credentialPair.Item1, credentialPair.Item2);
-                            var credentialsUnauthenticated = apiCredentialsStatus == API30.CredentialValidationStatus.Unauthenticated && API.AuthenticationToken == null;
-                            var credentialsIncomplete = apiCredentialsStatus == API30.CredentialValidationStatus.Incomplete;
-
-                            if (credentialsUnauthenticated) {
-                                Log.Info("Store store's UDID worked as 'username' with device ID as 'password'.");
-                                reload = true;
-                                break;
-                            }
-                            else if (credentialsIncomplete) {
-                                Log.Warning("Either wasn't given device ID as 'password' with store's UDID as 'username' or store's UDID as 'password' with device ID 'username'.");
-                                break;
-                            }
-                            else if (apiCredentialsStatus == API30.CredentialValidationStatus.Valid) {
-                                Log.Info("API works, using the store's UDID.");
-                                reload = true;
-                                break;
-                            }
-                            else {
-                                Log.Warning("Credentials check went inexplicably OK but no authentication token; trying again...");
-                            }
-                            credentialPairIndex++;
-                        }
-
-                        if (!reload) {
-                            // 2. Revert back to the username and password used, if that worked
-                            Log.Info("Reverting back to the username and password used.");
-                            API.SetCredentials(username: appUsername, password: appPassword);
-
-                            Log.Info($"Trying setting credentials with just device ID 'password' and store's UDID as 'username', strange I know, but it allows for a store's UDID to be used as the 'username' sometimes.");
-                            var deviceIDForPasswordCredentialsStatus = (API as API30).SetCredentialsStatus(Store.APIModel.UDID ?? "", settings.DeviceID ?? "", onlyAuthenticateIfCredentialsValid: true);
-                            if (deviceIDForPasswordCredentialsStatus == API30.CredentialValidationStatus.Unauthenticated) {
-                                Log.Info("Store's UDID worked as 'username' (device ID as the 'password'). Strange, but it happens.");
-                                reload = true;
-                            }
-                            else {
-                                // 3. Revert back to the username and password used, if that worked
-                                Log.Info("Reverting back to the username and password used.");
-                                API.SetCredentials(username: appUsername, password: appPassword);
-                            }
-                        }
+                        Log.Warning("Couldn't authenticate the API, so going on with what was loaded.", exc);
                     }
 
-                    if (!reload) {
+                    if (reload) {
                         // Try login attempt logging with those credentials (either the username/password are not what's needed to authenticate the API, or the API had already been authenticated)
                         try {
                             var authenticationAttempt = await CreateLoginAttemptAsync(appUsername, appPassword, settings.DeviceID);
                             if (authenticationAttempt != null) {
                                 Log.Info($"Successful authentication status update...");
-                                authenticationAttempt.OccurredDate = DateTimeOffset.Now;
+                                authenticationAttempt.Timestamp = DateTimeOffset.Now;
                                 authenticationAttempt.Successful = true;
                                 await UpdateLoginAttemptAsync(authenticationAttempt);
                                 Log.Info("Successful authentication status updated.");
-                                reload = true;
                             }
                             else {
                                 Log.Warning($"Successful authentication status couldn't be updated. No login attempt obtained.");
@@ -385,41 +302,25 @@ namespace tordaVel.Player.Services {
                     };
             }
             
-            Uri backgroundImageUri = Client.UIConfiguration.BackgroundImageURL ?? settings.ClientBackgroundImageUri,
-                logoImageUri = Client.Logo?.FullURL ?? settings.ClientLogoImageUri;
+            // The client's logo is at its own address under the API
+            Uri logoImageUri = new Uri(this.API.BaseURL, $"clients/{Client.ID}/logo-light");
             var stateChange =
-                (backgroundImageUri != settings.ClientBackgroundImageUri) || (settings.ClientBackgroundImageData == null && backgroundImageUri != null) ||
                 (logoImageUri != settings.ClientLogoImageUri) || (settings.ClientLogoImageData == null && logoImageUri != null)
             ;
 
             if (needsRefresh || stateChange) {
 
-                settings.MinApplicationVersion = Store.APIModel.GetMinimumApplicationVersion();
-
                 Uri? imageUri;
-                try {
-                    imageUri = backgroundImageUri;
-                    if (imageUri != null) {
-                        Log.Info($"Attempting to load client background image from {imageUri}...");
-                        settings.ClientBackgroundImageUri = imageUri;
-                        settings.ClientBackgroundImageData = await this.API.GetImageAsync(imageUri);
-                        Log.Info($"Loaded client background image, ({settings.ClientBackgroundImageData.Length:n0} B).");
-                    }
-                    else {
-                        settings.ClientBackgroundImageUri = null;
-                        settings.ClientBackgroundImageData = null;
-                        Log.Info($"No client background image to load.");
-                    }
-                }
-                catch (Exception exc) {
-                    Log.Error("Failed to load client background image.", exc);
-                }
                 try {
                     imageUri = logoImageUri;
                     if (imageUri != null) {
                         Log.Info($"Attempting to load client logo from {imageUri}...");
                         settings.ClientLogoImageUri = imageUri;
-                        ClientLogoImage = settings.ClientLogoImageData = await this.API.GetImageAsync(imageUri);
+                        using (var logo = await this.API.GetClientLogoAsync(Client.ID, ClientLogoType.Light, logoWidth, logoHeight, cancellationToken))
+                        using (var logoData = new System.IO.MemoryStream()) {
+                            await logo.CopyToAsync(logoData, cancellationToken);
+                            ClientLogoImage = settings.ClientLogoImageData = logoData.ToArray();
+                        }
                         Log.Info($"Loaded client logo, ({settings.ClientLogoImageData.Length:n0} B).");
                     }
                     else {
@@ -450,7 +351,7 @@ namespace tordaVel.Player.Services {
                 }
             }
 
-            Log.Info($"API authenticated: {this.API.AuthenticationToken != null}.");
+            Log.Info($"API authenticated: {AuthenticationToken != null}.");
 
             return AccountLoadResult.Success;
         }
@@ -550,6 +451,11 @@ namespace tordaVel.Player.Services {
 
         public string? AuthenticationToken { get; private set; }
         
+        private void ClearStoredLicense() {
+            APIBackedModel<License, API.Models.License>.FromLocalStorage()?.ClearLocalStorage();
+            License = null;
+        }
+
         private async Task<LoginAttempt?> CreateLoginAttemptAsync(string username, string password, string deviceID) {
             LoginAttempt? loginAttempt;
             try {

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Logging;
 using tordaVel.API;
 using tordaVel.API.Models;
-using tordaVel.Models;
 using tordaVel.Player.Models;
 using tordaVel.Player.Services;
 using System;

@@ -1,4 +1,3 @@
-using tordaVel.Models;
 using System;
 using System.Threading.Tasks;
 using WelbeBex;

@@ -22,7 +22,7 @@ namespace tordaVel.Player.Services
 		private NETStandardPlatformService NETStandardPlatformService { get; }
 		public string Name => "Windows";
 
-		public Version Version => Once.Get(() =>
+		public Version Version => Once<Version>.Get(() =>
 		{
 			Version version = null;
 			var signal = new CountdownEvent(1);

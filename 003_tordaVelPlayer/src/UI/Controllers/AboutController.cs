@@ -110,7 +110,7 @@ namespace tordaVel.Player.UI.Controllers
 
         public AboutController()
         {
-            this.Title = tordaVel.Player.UI.Strings.AboutControllerTitle;
+            this.Title = Strings.AboutControllerTitle;
         }
 
         public override void ViewDidLoadShared()
@@ -129,14 +129,14 @@ namespace tordaVel.Player.UI.Controllers
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaBold(17.0f);
-                view.Text = $"{tordaVel.Player.UI.Strings.AboutVersion} {Application.Version}";
+                view.Text = $"{Strings.AboutVersion} {Application.Version}";
             });
 
             this.dravoLioLabel = this.CreateView<Views.Label>(view =>
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaBold(10.0f);
-                view.Text = tordaVel.Player.UI.Strings.AboutDravoLioLabel;
+                view.Text = Strings.AboutDravoLioLabel;
             });
 
             this.dravoLioLogoImage = this.CreateView<IImageButton>(view =>
@@ -149,7 +149,7 @@ namespace tordaVel.Player.UI.Controllers
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaBold(10.0f);
-                view.Text = tordaVel.Player.UI.Strings.AboutSellaLorLabel;
+                view.Text = Strings.AboutSellaLorLabel;
             });
 
             this.sellaLorLogoImage = this.CreateView<IImageButton>(view =>
@@ -162,7 +162,7 @@ namespace tordaVel.Player.UI.Controllers
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaBold(10.0f);
-                view.Text = tordaVel.Player.UI.Strings.AboutWelbeBexLabel;
+                view.Text = Strings.AboutWelbeBexLabel;
             });
 
             this.welbeBexLogoImage = this.CreateView<IImageButton>(view =>
@@ -175,7 +175,7 @@ namespace tordaVel.Player.UI.Controllers
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaBold(10.0f);
-                view.Text = tordaVel.Player.UI.Strings.AboutSuperpoweredLabel;
+                view.Text = Strings.AboutSuperpoweredLabel;
             });
 
             this.superpoweredLogoImage = this.CreateView<IImageButton>(view =>
@@ -197,7 +197,7 @@ namespace tordaVel.Player.UI.Controllers
             {
                 view.HorizontalGravity = HorizontalGravity.Center;
                 view.Font = BrandFont.ProximaNovaRegular(10.0f);
-                view.Text = tordaVel.Player.UI.Strings.AboutCopyrightLabel;
+                view.Text = Strings.AboutCopyrightLabel;
             });
         }
 
@@ -252,24 +252,24 @@ namespace tordaVel.Player.UI.Controllers
             if (Application.DebugModeEnabled)
             {
                 Application.DebugModeEnabled = false;
-                this.debugModeButton.Text = tordaVel.Player.UI.Strings.AboutDebugModeButtonTitleActivate;
+                this.debugModeButton.Text = Strings.AboutDebugModeButtonTitleActivate;
                 new Alert
                 {
-                    Title = tordaVel.Player.UI.Strings.AboutDebugModeAlertDeactivatedMessage,
+                    Title = Strings.AboutDebugModeAlertDeactivatedMessage,
                     Mode = AlertMode.Warning,
-                    PrimaryButton = tordaVel.Player.UI.Strings.OKButtonLabel,
+                    PrimaryButton = Strings.OKButtonLabel,
                     Cancellable = true,
                 }.Open(this);
             }
             else
             {
                 Application.DebugModeEnabled = true;
-                this.debugModeButton.Text = tordaVel.Player.UI.Strings.AboutDebugModeButtonTitleDeactivate;
+                this.debugModeButton.Text = Strings.AboutDebugModeButtonTitleDeactivate;
                 new Alert
                 {
-                    Title = tordaVel.Player.UI.Strings.AboutDebugModeAlertActivatedMessage,
+                    Title = Strings.AboutDebugModeAlertActivatedMessage,
                     Mode = AlertMode.Success,
-                    PrimaryButton = tordaVel.Player.UI.Strings.OKButtonLabel,
+                    PrimaryButton = Strings.OKButtonLabel,
                     Cancellable = true,
                 }.Open(this);
             }

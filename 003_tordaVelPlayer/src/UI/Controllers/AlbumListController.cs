@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using tordaVel.Generic.Player.UI.Styles;
 using tordaVel.Player.Models;
 using tordaVel.Player.UI.Views;
 using tordaVel.Player.UI;

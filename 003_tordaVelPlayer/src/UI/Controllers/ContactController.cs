@@ -4,7 +4,6 @@ using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using tordaVel.Player.Services;
 using tordaVel.Player.UI.Views;
-using tordaVel.Resx;
 using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;

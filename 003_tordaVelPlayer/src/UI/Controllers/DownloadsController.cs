@@ -6,7 +6,6 @@ using WelbeBex.Xplat.Location;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 using tordaVel.Player.Models;
-using tordaVel.Resx;
 using Alert = WelbeBex.Xplat.UI.Alert;
 using tordaVel.Player.UI.Views;
 

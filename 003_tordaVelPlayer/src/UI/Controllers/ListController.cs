@@ -5,7 +5,6 @@ using Nito.AsyncEx;
 using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
-using tordaVel.Resx;
 using tordaVel.Player.UI.Views;
 using Thickness = System.Windows.Thickness;
 using Visibility = System.Windows.Visibility;

@@ -429,7 +429,7 @@ namespace tordaVel.Player.UI.Controllers
             {
                 Log.Info("Trying to ascertain device location.");
                 var authStatus = LocationService.AuthorisationStatus;
-                var locationCancellationToken = new CancellationTokenSource(authStatus == AuthorisationStatus.Unknown ? TimeSpan.FromSeconds(10) : Settings.LocationServicesWait);
+                var locationCancellationToken = new CancellationTokenSource(authStatus == AuthorisationStatus.NotDetermined ? TimeSpan.FromSeconds(10) : Settings.LocationServicesWait);
                 
                 var location = await LocationService.RequestLocationAsync(locationCancellationToken.Token);
                 if (location != null)
@@ -454,11 +454,25 @@ namespace tordaVel.Player.UI.Controllers
 
         async Task<bool> LoadAccountAsync()
         {
-            var result = await API.LoadAccountAsync(Settings.DeviceID, usernameField.Text, passwordField.Text);
+            // Checked if whoever is logging in is logging in on the same account.
+            // If this is the case, the user might not appreciate a playlist that's in progress being refreshed.
+            // We tell the main app this to avoid the refresh.
+            var previousAccount = (User: Account.User?.ID, Client: Account.Client?.ID, Store: Account.Store?.ID);
 
-            if (!result.IsAuthenticated)
+            AccountLoadResult result;
+            try
             {
-                if (result.AuthenticationMessage == "UNREGISTEREDDEVICE")
+                result = await Account.LoadAsync(Settings, usernameField.Text, passwordField.Text, CancellationToken.None);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Account load failed. Check exception.", ex);
+                throw new FriendlyError(Strings.LoginFailureInvalidCredentials);
+            }
+
+            if (result.Type != AccountLoadResultType.Success)
+            {
+                if (result.Type == AccountLoadResultType.AccountNotSetupOnServer)
                     throw new FriendlyError(Strings.LoginFailureInvalidDevice);
                 else
                     throw new FriendlyError(Strings.LoginFailureInvalidCredentials);
@@ -467,17 +481,12 @@ namespace tordaVel.Player.UI.Controllers
             Settings.Username = usernameField.Text;
             Settings.Password = passwordField.Text;
 
-            // Checked if whoever is logging in is logging in on the same account.
-            // If this is the case, the user might not appreciate a playlist that's in progress being refreshed.
-            // We tell the main app this to avoid the refresh.
-            bool isDifferentAccount = Account == null
-                                   || Account.ID != result.Account.ID
-                                   || Account.ClientID != result.Account.ClientID
-                                   || Account.BranchID != result.Account.BranchID;
+            bool isDifferentAccount = previousAccount.User == null
+                                   || previousAccount.User != Account.User?.ID
+                                   || previousAccount.Client != Account.Client?.ID
+                                   || previousAccount.Store != Account.Store?.ID;
 
             Settings.Password = passwordField.Text;
-
-            Account = result.Account;
 
             Settings.LastAutomatedSyncDate = DateTime.UtcNow;
 

@@ -317,7 +317,7 @@ namespace tordaVel.Player.UI.Controllers
                     {
                         Task.Run(async () =>
                         {
-                            await DynamicPlaylist.ClearAsync();
+                            DynamicPlaylist.ClearItems();
                             await MediaLibrary.SavePlaylistAsync(DynamicPlaylist);
                         });
                     }

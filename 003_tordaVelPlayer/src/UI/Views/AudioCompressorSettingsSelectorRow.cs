@@ -1,10 +1,6 @@
 using System.Windows.Controls;
 using tordaVel.API.Client;
-using tordaVel.Player.Messaging;
-using tordaVel.Player.Services.Resources;
-using tordaVel.Player.Settings;
 using tordaVel.Player.UI.Views;
-using tordaVel.Resx;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 

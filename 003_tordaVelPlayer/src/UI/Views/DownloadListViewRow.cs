@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using tordaVel.Player.Models;
 using tordaVel.Player.UI.Views;
-using tordaVel.Resx;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
-using Unidecode.NET;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 

@@ -1,4 +1,3 @@
-using tordaVel.Resx;
 using WelbeBex.Graphics.Icons;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;

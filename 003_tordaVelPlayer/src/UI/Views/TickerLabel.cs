@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using tordaVel.Player.Extensions;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 

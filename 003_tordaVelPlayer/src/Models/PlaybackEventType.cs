@@ -1,0 +1,8 @@
+namespace tordaVel.Player.Models
+{
+	public enum PlaybackEventType
+	{
+		Play,
+		Pause
+	}
+}
