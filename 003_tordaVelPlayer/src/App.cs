@@ -502,7 +502,7 @@ namespace tordaVel.Player
             account.UnloadAsync(settings);
 
             // Stop everything if its playing
-            Player.Audio.PlaybackEngine.Instance.Stop();
+            PlaybackEngine.Instance.Stop();
             mediaDownloader.Stop();
             
             PresentLogin();

@@ -23,5 +23,13 @@ namespace tordaVel.Player
         {
             return new DirectoryInfo(Path.Combine(application.DataDirectory(), "Logs")).EnsureDirectory();
         }
+
+        /// <summary>
+        /// Where the downloaded audio of the subscription's media is kept: a file per media, named by its ID.
+        /// </summary>
+        public static string MediaDirectory(this IApplication application)
+        {
+            return new DirectoryInfo(Path.Combine(application.CacheDirectory(), "Media")).EnsureDirectory();
+        }
     }
 }

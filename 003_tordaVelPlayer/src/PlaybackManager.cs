@@ -14,7 +14,7 @@ using tordaVel.Player.Services;
 
 namespace tordaVel.Player
 {
-	public class PlaybackManager
+	public class PlaybackEngine
 	{
 		public class CompressorManager
 		{
@@ -120,7 +120,7 @@ namespace tordaVel.Player
 
 		const int MaxInvalidMediaBeforeAbort = 10;
 
-		private static readonly PlaybackManager instance = new PlaybackManager();
+		private static readonly PlaybackEngine instance = new PlaybackEngine();
 		private System.Timers.Timer playbackTimer;
 		private NowPlayingPlaylist currentPlaylist;
 		private List<PlaybackItem> unshuffledItems, shuffledItems;
@@ -132,18 +132,19 @@ namespace tordaVel.Player
 		private bool isFirstPlayback = true, isNativePlayerPlaying;
 
 		private readonly HashSet<string> invalidMedia = new HashSet<string>();
+		private NowPlayingPlaylist playlistAfterCurrent;
 		private DateTimeOffset lastUserInteractionTimestamp = DateTimeOffset.MinValue;
 		private int invalidMediaCount = 0, invalidDecodeCount = 0;
 		private int songsPlayedSinceAdvertisement, songsPlayedSinceRecurrent;
 		private int nextAdvertisementIndexToPlay, nextRecurrentIndexToPlay;
 		private bool trackEndingPublishExecuted = false;
 
-		public static PlaybackManager Instance
+		public static PlaybackEngine Instance
 		{
 			get => instance;
 		}
 
-		public bool HasPlayer => currentPlayer != null;
+		public bool IsReady => currentPlayer != null;
 
 		public bool IsPlaying => currentPlayer?.IsPlaying ?? false;
 
@@ -193,6 +194,22 @@ namespace tordaVel.Player
 		public bool IsTemporaryShuffleModeActive { get; set; }
 		public bool IsRepeatModeActive => IsTemporaryRepeatModeActive || Settings.RepeatEnabled;
 		public bool IsShuffleModeActive => IsTemporaryShuffleModeActive || Settings.ShuffleEnabled;
+		public bool IsRepeatEnabled { get => IsRepeatModeActive; set => IsTemporaryRepeatModeActive = value; }
+		public bool IsShuffleEnabled { get => IsShuffleModeActive; set => IsTemporaryShuffleModeActive = value; }
+
+		/// <summary>
+		/// The timeblock of the playback schedule that is playing, if one is.
+		/// </summary>
+		public tordaVel.API.Models.ActiveSchedule.TimeblockItem ActiveTimeblock { get; private set; }
+
+		public PlaybackState CurrentState => currentPlayer == null ? PlaybackState.Stopped : IsPlaying ? PlaybackState.Playing : PlaybackState.Paused;
+
+		public enum PlaybackState
+		{
+			Stopped,
+			Playing,
+			Paused
+		}
 
 		public event EventHandler<PlaybackStateChangedEventArgs> PlaybackStarted;
 		public event EventHandler<PlaybackStateChangedEventArgs> PlaybackPaused;
@@ -200,6 +217,58 @@ namespace tordaVel.Player
 		public event EventHandler<PlaybackStateChangedEventArgs> MediaChanged;
 		public event EventHandler<PositionChangedEventArgs> PositionChanged;
 		public event EventHandler<ErrorEventArgs> PlaybackError;
+		public event EventHandler<PlaybackStateChangedEventArgs> StateChanged;
+		public event EventHandler ScheduledTimeblockStarted;
+		public event EventHandler ScheduledTimeblockEnded;
+
+		/// <summary>
+		/// Plays the playlist, from the given media or its first item; or, not to start playing now, plays it once the
+		/// current list has run out (or has it ready to play).
+		/// </summary>
+		public void SetPlaylist(NowPlayingPlaylist playlist, IAudioMedia fromMedia = null, bool startPlaying = true, bool playAfterListFinishes = false)
+		{
+			EndTimeblock();
+
+			playlistAfterCurrent = null;
+			if (startPlaying)
+				PlayPlaylist(playlist, false, fromMedia);
+			else if (playAfterListFinishes)
+				playlistAfterCurrent = playlist;
+			else
+				CurrentPlaylist = playlist;
+		}
+
+		/// <summary>
+		/// Plays the timeblock's songs from the library, as the schedule's active timeblock.
+		/// </summary>
+		public void SetPlaylistFromTimeblock(tordaVel.API.Models.ActiveSchedule.TimeblockItem timeblock)
+		{
+			var songs = AsyncContext.Run(() => App.ServiceProvider.GetService<IDatabaseService>().GetAllDownloadedSongsAsync())
+				.ToDictionary(song => song.ID);
+			var items = (timeblock.Songs ?? Enumerable.Empty<string>())
+				.Where(songs.ContainsKey)
+				.Select(songID => (IAudioMedia)songs[songID])
+				.ToList();
+			LogInfo($"Playing timeblock {timeblock}: {items.Count} of its songs are in the library.");
+
+			playlistAfterCurrent = null;
+			PlayPlaylist(new NowPlayingPlaylist(timeblock.ToString(), items), false);
+
+			ActiveTimeblock = timeblock;
+			ScheduledTimeblockStarted?.Invoke(this, EventArgs.Empty);
+		}
+
+		public void SetLastUserInteraction() => SetFromUserInteraction(true);
+
+		private void EndTimeblock()
+		{
+			if (ActiveTimeblock != null)
+			{
+				LogInfo($"Timeblock {ActiveTimeblock} has ended.");
+				ActiveTimeblock = null;
+				ScheduledTimeblockEnded?.Invoke(this, EventArgs.Empty);
+			}
+		}
 
 		#region External management
 
@@ -232,12 +301,12 @@ namespace tordaVel.Player
 			IsTemporaryRepeatModeActive = playlist.IsInRepeatMode;
 			LogInfo($"Repeat mode(s): " +
 				$"Settings.RepeatEnabled: {Settings.RepeatEnabled}, " +
-				$"{nameof(PlaybackManager)}.{nameof(IsTemporaryRepeatModeActive)}: {IsTemporaryRepeatModeActive}");
+				$"{nameof(PlaybackEngine)}.{nameof(IsTemporaryRepeatModeActive)}: {IsTemporaryRepeatModeActive}");
 
 			IsTemporaryShuffleModeActive = playlist.IsInShuffleMode;
 			LogInfo($"Shuffle mode(s): " +
 				$"Settings.ShuffleEnabled: {Settings.ShuffleEnabled}, " +
-				$"{nameof(PlaybackManager)}.{nameof(IsTemporaryShuffleModeActive)}: {IsTemporaryShuffleModeActive}");
+				$"{nameof(PlaybackEngine)}.{nameof(IsTemporaryShuffleModeActive)}: {IsTemporaryShuffleModeActive}");
 
 			CurrentPlaylist = playlist;
 
@@ -300,7 +369,7 @@ namespace tordaVel.Player
 			PauseImpl();
 		}
 
-		public void TogglePlayPause(bool fromUserInteraction)
+		public void TogglePlayPause(bool fromUserInteraction = false)
 		{
 			if (currentPlayer == null || !currentPlayer.IsPlaying)
 				Play(fromUserInteraction);
@@ -319,7 +388,7 @@ namespace tordaVel.Player
 			currentPlaylist = null;
 		}
 
-		public void Previous(bool fromUserInteraction)
+		public void Previous(bool fromUserInteraction = false)
 		{
 			if (!MediaLibrary.IsReady)
 			{
@@ -331,7 +400,7 @@ namespace tordaVel.Player
 			PreviousImpl();
 		}
 
-		public void Next(bool fromUserInteraction)
+		public void Next(bool fromUserInteraction = false)
 		{
 			if (!MediaLibrary.IsReady) {
 				LogError($"{nameof(Next)}() called, media library isn't ready yet. Aborting playback.");
@@ -360,7 +429,7 @@ namespace tordaVel.Player
 				if (playbackItem != null)
 				{
 					LogInfo("Restarting playback of current item.");
-					PlayItem(playbackItem);
+					PlayItem(playbackItem).Wait();
 					var player = currentPlayer;
 					if (player != null)
 					{
@@ -414,15 +483,16 @@ namespace tordaVel.Player
 			queuedPlayer?.Dispose();
 			currentPlayer = null;
 			queuedPlayer = null;
+			OnStateChanged();
 		}
 
 		#endregion
 
 		#region Essentials
 
-		private PlaybackManager()
+		private PlaybackEngine()
 		{
-			Log = App.ServiceProvider.GetService<ILogger<PlaybackManager>>();
+			Log = App.ServiceProvider.GetService<ILogger<PlaybackEngine>>();
 			Settings = App.ServiceProvider.GetService<ISettingsService>();
 			API = App.ServiceProvider.GetService<IAPIClient>();
 			Account = App.ServiceProvider.GetService<IAccountService>();
@@ -553,15 +623,22 @@ namespace tordaVel.Player
 			}
 		}
 
+		private NowPlayingPlaylist TakePlaylistAfterCurrent()
+		{
+			var playlist = playlistAfterCurrent;
+			playlistAfterCurrent = null;
+			return playlist;
+		}
+
 		private void SetFromUserInteraction(bool fromUserInteraction)
 		{
 			if (fromUserInteraction)
 				LastUserInteractionTimestamp = DateTimeOffset.Now;
 		}
 
-		private void PlayItem(PlaybackItem item)
+		private Task PlayItem(PlaybackItem item)
 		{
-			_ = Task.Run(() =>
+			return Task.Run(() =>
 			{
 				LogInfo($"Setting up playback of new {nameof(item)} {item}.");
 
@@ -575,7 +652,7 @@ namespace tordaVel.Player
 				{
 					invalidMediaCount++;
 					LogError($"New item's media isn't playable. Bumped {nameof(invalidMediaCount)} to {invalidMediaCount}.");
-					if (invalidMedia.Count < MaxInvalidMediaBeforeAbort)
+					if (invalidMediaCount < MaxInvalidMediaBeforeAbort)
 					{
 						invalidMedia.Add(item.Media.ID);
 						LogError($"Unplayable media: <{item.Media.ID}> '{item.Media.Title}'. Skipping to next item...");
@@ -647,7 +724,7 @@ namespace tordaVel.Player
 			compressor.Active = useCompression;
 			LogInfo($"Playing from existing player. Compressor active: {useCompression}");
 
-			var compressorSettings = AudioCompressorSettings.GetCurrent(Settings, Account?.Configuration);
+			var compressorSettings = Models.AudioCompressorSettings.GetCurrent(Settings, Account?.Configuration);
 			compressor.ApplyValue(CompressorSetting.Threshold, compressorSettings.Threshold);
 			compressor.ApplyValue(CompressorSetting.Ratio, compressorSettings.Ratio);
 			compressor.ApplyValue(CompressorSetting.Attack, compressorSettings.Attack);
@@ -753,6 +830,11 @@ namespace tordaVel.Player
 					LogInfo($"Repeat is active. Play the first item in the playlist.");
 					PlayItem(ActiveItems.First());
 				}
+				else if (TakePlaylistAfterCurrent() is NowPlayingPlaylist playlistAfterList)
+				{
+					LogInfo($"Playing the playlist set to follow this one.");
+					PlayPlaylist(playlistAfterList, false);
+				}
 				else
 				{
 					LogInfo($"Playing the library.");
@@ -815,8 +897,8 @@ namespace tordaVel.Player
 						else
 						{
 							LogInfo("Couldn't find next item. Repeat is not enabled, binding the whole library as new playlist, and queueing the first item from that.");
-							var library = MediaLibrary.CreatePlayAllPlaylist();
-							currentPlaylist = new NowPlayingPlaylist(library.Name, library.Items);
+							var library = (IPlaylist)TakePlaylistAfterCurrent() ?? MediaLibrary.CreatePlayAllPlaylist();
+							CurrentPlaylist = new NowPlayingPlaylist(library.Name, library.Items);
 							nextItem = ActiveItems.First();
 						}
 					}
@@ -978,7 +1060,7 @@ namespace tordaVel.Player
 
 			// Prioritise jukebox requests
 			var requestedItem = requestedSongs.Values.FirstOrDefault();
-			if (requestedItem != null && requestedItem.Media.ID != CurrentMedia.ID)
+			if (requestedItem != null && requestedItem.Media.ID != CurrentMedia?.ID)
 			{
 				LogInfo($"Found jukebox song request {requestedItem}. That's the next item.");
 				return requestedItem;
@@ -1167,7 +1249,7 @@ namespace tordaVel.Player
 					return;
 				}
 
-				if (Account.Store?.JukeboxEnabled == false)
+				if (!(Account.Store?.JukeboxEnabled ?? false))
 				{
 					LogInfo($"Device license isn't bound to a store or jukebox isn't enabled, so nothing to do.");
 					return;
@@ -1256,13 +1338,20 @@ namespace tordaVel.Player
 		private void OnPlaybackStarted()
 		{
 			PlaybackStarted?.Invoke(this, new PlaybackStateChangedEventArgs(CurrentPlaylist, CurrentMedia, CurrentMediaIsViaRecurrentPlaylist, CurrentMediaIsJukeboxRequest));
+			OnStateChanged();
 			PlaybackPublishingService.PublishEventAsync(Models.PlaybackEventType.Play, CurrentMedia, currentPlayer?.Position, currentPlayer?.Duration);
 		}
 
 		private void OnPlaybackPaused()
 		{
 			PlaybackPaused?.Invoke(this, new PlaybackStateChangedEventArgs(CurrentPlaylist, CurrentMedia, CurrentMediaIsViaRecurrentPlaylist, CurrentMediaIsJukeboxRequest));
+			OnStateChanged();
 			PlaybackPublishingService.PublishEventAsync(Models.PlaybackEventType.Pause, CurrentMedia, currentPlayer?.Position, currentPlayer?.Duration);
+		}
+
+		private void OnStateChanged()
+		{
+			StateChanged?.Invoke(this, new PlaybackStateChangedEventArgs(CurrentPlaylist, CurrentMedia, CurrentMediaIsViaRecurrentPlaylist, CurrentMediaIsJukeboxRequest));
 		}
 
 		private void OnPlaybackFinished()

@@ -2,12 +2,8 @@ using CSCore;
 using CSCore.Codecs;
 using CSCore.Codecs.AAC;
 using CSCore.Codecs.MP3;
-using CSCore.DMO;
 using CSCore.DMO.Effects;
-using CSCore.DSP;
-using CSCore.MediaFoundation;
 using CSCore.SoundOut;
-using CSCore.Streams.Effects;
 using Microsoft.Extensions.Logging;
 using tordaVel.Player.Models;
 using tordaVel.Player.Services;
@@ -189,7 +185,7 @@ namespace tordaVel.Player.Audio
                 case CompressorSetting.Threshold: compressedWaveSource.Threshold = value; break;
                 case CompressorSetting.Ratio: compressedWaveSource.Ratio = value; break;
                 case CompressorSetting.Attack: compressedWaveSource.Attack = value * 1000; break;   // CSCore uses ms for these in DmoCompressorEffect. The app uses seconds as I get it from the back end.
-                case CompressorSetting.Release: compressedWaveSource.Release = value = value * 1000; break;
+                case CompressorSetting.Release: compressedWaveSource.Release = value * 1000; break;
                 case CompressorSetting.OutputGain: compressedWaveSource.Gain = value; break;
                 default: break;
             }
@@ -221,7 +217,12 @@ namespace tordaVel.Player.Audio
                         positionTracker.PositionChanged -= OnPositionChanged;
                         positionTracker.Dispose();
                     }
-                    soundOut.Stopped -= OnSoundOutStopped;
+                    if (soundOut != null)
+                    {
+                        soundOut.Stopped -= OnSoundOutStopped;
+                        soundOut.Stop();
+                        soundOut.Dispose();
+                    }
                     if (compressedWaveSource != null)
                     {
                         compressedWaveSource.Dispose();

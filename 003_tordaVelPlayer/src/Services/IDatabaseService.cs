@@ -11,6 +11,29 @@ namespace tordaVel.Player.Services
     {
         Task InitialiseAsync();
 
+        /// <summary>
+        /// The stored playlists: those of the subscription and the user's own custom ones.
+        /// </summary>
+        Task<IEnumerable<BasePlaylist>> GetPlaylistsAsync();
+
+        /// <summary>
+        /// Stores the subscription's playlists as the API gives them, in place of those stored: new playlists and media are
+        /// added, the metadata of known media is brought up to date, and what the API no longer gives is removed.
+        /// </summary>
+        Task<SyncSubscriptionPlaylistsResult> SaveSubscriptionPlaylistsAsync(IEnumerable<SubscriptionPlaylist> playlists);
+
+        /// <summary>
+        /// Stores one of the user's playlists (custom, favourites, skipped) with its items.
+        /// </summary>
+        Task SavePlaylistAsync(DynamicPlaylist playlist);
+
+        Task DeletePlaylistAsync(string key);
+
+        /// <summary>
+        /// Records that the media's audio file is in the media folder.
+        /// </summary>
+        Task SetMediaDownloadedAsync(string mediaID);
+
         Task<IEnumerable<IAudioMedia>> GetMediaForPlaylistAsync(IPlaylist playlist);
         Task<IEnumerable<IUndownloadedSubscriptionAudioMediaItem>> GetUndownloadedMediaForPlaylistAsync(SubscriptionPlaylist playlist);
         int GetMediaCountForPlaylist(SubscriptionPlaylist playlist);
@@ -34,7 +57,7 @@ namespace tordaVel.Player.Services
 
         Task<IEnumerable<Artist>> SearchArtistsAsync(string query);
         Task<IEnumerable<Album>> SearchAlbumsAsync(string query);
-        Task<IEnumerable<ISong>> SearchSongsAsync(string query);
-        Task<IEnumerable<IPlaylist>> SearchPlaylistsAsync(string query);
+        Task<IEnumerable<SubscriptionSong>> SearchSongsAsync(string query);
+        Task<IEnumerable<SubscriptionPlaylist>> SearchPlaylistsAsync(string query);
     }
 }

@@ -467,5 +467,76 @@ namespace tordaVel.Player.Services
         {
             await this.AnalyticsService.UploadTrackedEventsBatchAsync();
         }
+
+        #region Recurring tasks
+
+        readonly Dictionary<string, CancellationTokenSource> recurringTasks = new Dictionary<string, CancellationTokenSource>();
+
+        public void StartRecurringMediaLibrarySync(ILogger log, TimeSpan interval, Models.ActiveSchedule schedule)
+            => StartRecurring(nameof(SyncMediaLibraryAsync), log, interval, () => SyncMediaLibraryAsync(schedule));
+
+        public void StartRecurringDevicePing(ILogger log, TimeSpan interval)
+            => StartRecurring(nameof(SendDevicePingAsync), log, interval, async () =>
+            {
+                await SendDevicePingAsync();
+                await CheckSystemClockAccuracyAsync();
+            });
+
+        public void StartRecurringLogRequestCheck(ILogger log, TimeSpan interval)
+            => StartRecurring(nameof(CheckForLogRequestAsync), log, interval, async () =>
+            {
+                await CheckForLogRequestAsync();
+                await CheckForRebootRequestAsync();
+            });
+
+        public void StartRecurringPlaybackActiveScheduleCheck(ILogger log, TimeSpan interval)
+            => StartRecurring(nameof(CheckPlaybackActiveScheduleAsync), log, interval, CheckPlaybackActiveScheduleAsync);
+
+        public void StartRecurringPlayerConfigurationRefresh(ILogger log, TimeSpan interval)
+            => StartRecurring(nameof(RefreshPlayerConfigurationAsync), log, interval, RefreshPlayerConfigurationAsync);
+
+        public void StartRecurringTrackedAnalyticsEventsUpload(ILogger log, TimeSpan interval)
+            => StartRecurring(nameof(UploadTrackedAnalyticsEventsAsync), log, interval, UploadTrackedAnalyticsEventsAsync);
+
+        /// <summary>
+        /// Runs the task now and then every interval, in place of the same task started before, until log-out (when the
+        /// account has no user any more).
+        /// </summary>
+        void StartRecurring(string name, ILogger log, TimeSpan interval, Func<Task> task)
+        {
+            var cancellation = new CancellationTokenSource();
+            lock (recurringTasks)
+            {
+                if (recurringTasks.TryGetValue(name, out var previous))
+                    previous.Cancel();
+                recurringTasks[name] = cancellation;
+            }
+
+            log.Info($"Running {name} every {interval}.");
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    while (!cancellation.IsCancellationRequested && Account.User != null)
+                    {
+                        try
+                        {
+                            await task();
+                        }
+                        catch (Exception e)
+                        {
+                            log.Warning($"{name} failed. This is non-fatal, but should be looked in to. Error: {e.Message}", e);
+                        }
+                        await Task.Delay(interval, cancellation.Token);
+                    }
+                }
+                catch (OperationCanceledException)
+                {
+                }
+                log.Info($"Stopped running {name}.");
+            });
+        }
+
+        #endregion
     }
 }

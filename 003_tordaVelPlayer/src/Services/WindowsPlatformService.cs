@@ -185,7 +185,7 @@ namespace tordaVel.Player.Services
 		{
 			try
 			{
-				var result = await Shell.ExecuteAsync("wmic", $"{alias} get {property} /format:list", timeout: TimeSpan.FromSeconds(5));
+				var result = await Shell.ExecuteAsync("wmic", $"{alias} get {property} /format:list", maximumTime: TimeSpan.FromSeconds(5));
 				var output = result.Output;
 				if (output != null)
 				{
