@@ -5,7 +5,6 @@ using Microsoft.AppCenter.Crashes;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
-using Nito.AsyncEx.Context;
 using tordaVel.Player.Services;
 using tordaVel.Player.UI;
 using tordaVel.Player.UI.Controllers;
@@ -175,6 +174,12 @@ namespace tordaVel.Player
             get => debugModeEnabled;
             set
             {
+                if (debugModeEnabled != value)
+                {
+                    debugModeEnabled = value;
+                    ServiceProvider.GetRequiredService<ISettingsService>().DebugModeEnabled = value;
+                    DebugModeChanged?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 

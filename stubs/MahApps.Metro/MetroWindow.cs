@@ -1,5 +1,5 @@
 // Stand-in for MahApps.Metro's MetroWindow (MahApps.Metro is not served here): a window that draws its own title bar,
-// with the window buttons, above its content, and shows its flyouts over both.
+// with the window's title (in its TitleTemplate) and buttons, above its content, and shows its flyouts over both.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -12,6 +12,7 @@ namespace MahApps.Metro.Controls
 		readonly Grid layout = new Grid();
 		readonly Border titleBar = new Border();
 		readonly ContentControl contentHost = new ContentControl { Focusable = false };
+		readonly ContentPresenter titlePresenter = new ContentPresenter();
 		Brush windowTitleBrush = Brushes.DodgerBlue;
 		Brush nonActiveWindowTitleBrush;
 
@@ -25,7 +26,12 @@ namespace MahApps.Metro.Controls
 			layout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 			layout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
-			titleBar.Child = WindowButtonCommands;
+			var titleLayout = new DockPanel();
+			DockPanel.SetDock(WindowButtonCommands, Dock.Right);
+			titleLayout.Children.Add(WindowButtonCommands);
+			titlePresenter.SetBinding(ContentPresenter.ContentProperty, new System.Windows.Data.Binding(nameof(Title)) { Source = this });
+			titleLayout.Children.Add(titlePresenter);
+			titleBar.Child = titleLayout;
 			titleBar.MouseLeftButtonDown += OnTitleBarMouseLeftButtonDown;
 			layout.Children.Add(titleBar);
 
@@ -77,6 +83,15 @@ namespace MahApps.Metro.Controls
 		}
 
 		public WindowButtonCommands WindowButtonCommands { get; }
+
+		/// <summary>
+		/// How the title bar shows the window's title.
+		/// </summary>
+		public DataTemplate TitleTemplate
+		{
+			get => titlePresenter.ContentTemplate;
+			set => titlePresenter.ContentTemplate = value;
+		}
 
 		public FlyoutsControl Flyouts { get; }
 

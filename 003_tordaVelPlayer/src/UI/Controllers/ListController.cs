@@ -87,7 +87,7 @@ namespace tordaVel.Player.UI.Controllers
 				};
 				listView.HeaderView = this.CreateView<XContainerView>(XContainerView =>
 				{
-					XContainerView.Height = 0.0;
+					XContainerView.Height = 0;
 
 					XContainerView.Children.Add(listHeader);
 				});

@@ -387,7 +387,7 @@ namespace tordaVel.Player.UI.Controllers
 
         void OnNowPlayingActioned(object sender, EventArgs e)
         {
-            NavigationController.PushPlaybackController(true);
+            listController.PushPlaybackController(true);
         }
 
         void OnStateChanged(object sender, PlaybackEngine.PlaybackStateChangedEventArgs e)

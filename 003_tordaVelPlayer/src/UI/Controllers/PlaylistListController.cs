@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
+using tordaVel.Player.UI.Views;
 
 namespace tordaVel.Player.UI.Controllers;
 

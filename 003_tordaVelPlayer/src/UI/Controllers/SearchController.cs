@@ -175,7 +175,7 @@ namespace tordaVel.Player.UI.Controllers
                 return;
             }
 
-            ListView.DeselectRow(rowPath);
+            ListView.DeselectRow(rowPath, true);
             var result = Data[rowPath.Section].Item2[rowPath.Row];
             string playlistName = "";
             var playlistItems = new List<ISong>();
