@@ -19,7 +19,7 @@ namespace tordaVel.Tests
 			public Uri URL;
 			public WebHeaderCollection Headers;
 			public byte[] Body;
-			public string Text => Encoding.UTF8.GetString(Body);
+			public string Text => new StreamReader(new MemoryStream(Body), Encoding.UTF8, true).ReadToEnd();
 		}
 
 		readonly HttpListener listener = new HttpListener();
@@ -66,6 +66,7 @@ namespace tordaVel.Tests
 				catch (Exception error) { response = (500, Encoding.UTF8.GetBytes(error.ToString())); }
 
 				context.Response.StatusCode = response.status;
+				context.Response.ContentLength64 = response.answer.Length;
 				await context.Response.OutputStream.WriteAsync(response.answer);
 				context.Response.Close();
 			}

@@ -8,6 +8,7 @@ namespace tordaVel.Player.Models
     public class SubscriptionPlaylist : BasePlaylist, ISearchable
     {
         List<IAudioMedia> items;
+        Services.IDatabaseService Database => Once<Services.IDatabaseService>.Get(() => (Services.IDatabaseService)App.ServiceProvider.GetService(typeof(Services.IDatabaseService)));
         List<IUndownloadedSubscriptionAudioMediaItem> undownloadedItems;
         public List<IUndownloadedSubscriptionAudioMediaItem> UndownloadedItems
         {
@@ -15,7 +16,7 @@ namespace tordaVel.Player.Models
             {
                 if (undownloadedItems == null)
                 {
-                    var databaseService = (Services.IDatabaseService)App.ServiceProvider.GetService(typeof(Services.IDatabaseService));
+                    var databaseService = Database;
                     undownloadedItems = AsyncContext.Run(() => databaseService.GetUndownloadedMediaForPlaylistAsync(this)).ToList();
                 }
 
@@ -44,7 +45,7 @@ namespace tordaVel.Player.Models
         }
 
         public override MediaSource Source => MediaSource.Subscription;
-        public override bool HasItems => ((Services.IDatabaseService)(App.ServiceProvider.GetService(typeof(Services.IDatabaseService)))).GetMediaCountForPlaylist(this) > 0;
+        public override bool HasItems => Database.GetMediaCountForPlaylist(this) > 0;
 
         public override List<IAudioMedia> Items
         {
@@ -52,7 +53,7 @@ namespace tordaVel.Player.Models
             {
                 if (items == null)
                 {
-                    var databaseService = (Services.IDatabaseService)App.ServiceProvider.GetService(typeof(Services.IDatabaseService));
+                    var databaseService = Database;
                     items = AsyncContext.Run(() => databaseService.GetMediaForPlaylistAsync(this)).ToList();
                 }
 
