@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Microsoft.Extensions.Logging;
 using tordaVel.Player.Services;
 using WelbeBex.Graphics.Icons;
-using WelbeBex.Xplat;
 using WelbeBex.Xplat.UI;
 using WelbeBex.Xplat.UI.WPF;
 
@@ -127,12 +126,12 @@ namespace tordaVel.Player.UI.Controllers
                 ViewDidDisappearNative(false);
             }
 
-            // Taken away for good, rather than covered by another screen of its navigation stack?
-            Async.DoOnMain(() =>
+            // Taken away for good, rather than covered by another screen of its navigation stack or moved?
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (!IsLoaded && (NavigationController == null || !NavigationController.ViewControllers.Contains(this)))
                     Unload();
-            });
+            }));
         }
 
         void Unload()
