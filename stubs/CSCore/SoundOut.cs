@@ -17,6 +17,17 @@ namespace CSCore.SoundOut
 
 	public class PlaybackStoppedEventArgs : EventArgs
 	{
+		public PlaybackStoppedEventArgs(Exception exception = null)
+		{
+			Exception = exception;
+		}
+
+		/// <summary>
+		/// What stopped the playback, when it was a failure rather than its end or Stop.
+		/// </summary>
+		public Exception Exception { get; }
+
+		public bool HasError => Exception != null;
 	}
 
 	public interface ISoundOut : IDisposable

@@ -67,7 +67,10 @@ namespace tordaVel.Player.Audio
 
         void OnSoundOutStopped(object sender, PlaybackStoppedEventArgs e)
         {
-            Task.Run(() => TrackCompleted?.Invoke(this, null));   // Non-blocking on CSCore's internal playback thread, executing on the thread pool.
+            if (e.HasError)
+                Task.Run(() => PlaybackFailed?.Invoke(this, new ErrorEventArgs(e.Exception.Message, e.Exception)));
+            else
+                Task.Run(() => TrackCompleted?.Invoke(this, null));   // Non-blocking on CSCore's internal playback thread, executing on the thread pool.
         }
 
         #region IAudioPlayer properties

@@ -98,7 +98,7 @@ namespace tordaVel.Player.Services
 
         /// <summary>
         /// Asks the API for the subscription's playlists, for as much as the free space on the device holds, and stores
-        /// them; when the library changed, says so and has the new media downloaded.
+        /// them; says so when the library changed, and has what isn't downloaded yet downloaded.
         /// </summary>
         public async Task<SyncSubscriptionPlaylistsResult> SyncPlaylistsAsync()
         {
@@ -117,8 +117,10 @@ namespace tordaVel.Player.Services
                 {
                     Log.Info("The library changed.");
                     OnLibraryChanged(playlists);
-                    DownloadService.Start();
                 }
+
+                // New media, and any a download left unfinished before, is downloaded now.
+                DownloadService.Start();
                 return result;
             }
             finally
