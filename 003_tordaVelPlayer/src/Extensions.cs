@@ -101,8 +101,6 @@ namespace tordaVel.Player
 
     public static class UtilityExtensions
     {
-        static readonly Random random = new Random();
-
         /// <summary>
         /// The value within the range of min and max, whichever of the two is the larger.
         /// </summary>
@@ -126,15 +124,8 @@ namespace tordaVel.Player
         /// </summary>
         public static IEnumerable<T> Shuffled<T>(this IEnumerable<T> items)
         {
-            var shuffled = items.ToList();
-            lock (random)
-            {
-                for (var i = shuffled.Count - 1; i > 0; i--)
-                {
-                    var j = random.Next(i + 1);
-                    (shuffled[i], shuffled[j]) = (shuffled[j], shuffled[i]);
-                }
-            }
+            var shuffled = items.ToArray();
+            Random.Shared.Shuffle(shuffled);
             return shuffled;
         }
 
