@@ -150,7 +150,7 @@ namespace tordaVel.Player
                 if (CharUnicodeInfo.GetUnicodeCategory(character) != UnicodeCategory.NonSpacingMark)
                     comparable.Append(character);
             }
-            return comparable.ToString().Normalize(NormalizationForm.FormC).Trim().TrimStartWhere(c => !char.IsLetterOrDigit(c)).ToUpperInvariant();
+            return string.Concat(comparable.ToString().Normalize(NormalizationForm.FormC).Trim().SkipWhile(c => !char.IsLetterOrDigit(c))).ToUpperInvariant();
         }
 
         /// <summary>
@@ -161,40 +161,6 @@ namespace tordaVel.Player
         /// <summary>
         /// Compares strings as people read them: case aside, and numbers in them by their value ("Track 2" before "Track 10").
         /// </summary>
-        public static int NaturalCompareTo(this string value, string other)
-        {
-            value = value ?? "";
-            other = other ?? "";
-            int i = 0, j = 0;
-            while (i < value.Length && j < other.Length)
-            {
-                if (char.IsDigit(value[i]) && char.IsDigit(other[j]))
-                {
-                    var startI = i;
-                    var startJ = j;
-                    while (i < value.Length && char.IsDigit(value[i])) i++;
-                    while (j < other.Length && char.IsDigit(other[j])) j++;
-                    var numberI = value.Substring(startI, i - startI).TrimStart('0');
-                    var numberJ = other.Substring(startJ, j - startJ).TrimStart('0');
-                    var compared = numberI.Length != numberJ.Length ? numberI.Length.CompareTo(numberJ.Length) : string.CompareOrdinal(numberI, numberJ);
-                    if (compared != 0) return compared;
-                }
-                else
-                {
-                    var compared = char.ToUpperInvariant(value[i]).CompareTo(char.ToUpperInvariant(other[j]));
-                    if (compared != 0) return compared;
-                    i++;
-                    j++;
-                }
-            }
-            return (value.Length - i).CompareTo(other.Length - j);
-        }
-
-        static string TrimStartWhere(this string value, Func<char, bool> trim)
-        {
-            var start = 0;
-            while (start < value.Length && trim(value[start])) start++;
-            return value.Substring(start);
-        }
+        public static int NaturalCompareTo(this string value, string other) => string.Compare(value, other, CultureInfo.InvariantCulture, CompareOptions.NumericOrdering | CompareOptions.IgnoreCase);
     }
 }

@@ -194,8 +194,8 @@ namespace tordaVel.Player
 		public bool IsTemporaryShuffleModeActive { get; set; }
 		public bool IsRepeatModeActive => IsTemporaryRepeatModeActive || Settings.RepeatEnabled;
 		public bool IsShuffleModeActive => IsTemporaryShuffleModeActive || Settings.ShuffleEnabled;
-		public bool IsRepeatEnabled { get => IsRepeatModeActive; set => IsTemporaryRepeatModeActive = value; }
-		public bool IsShuffleEnabled { get => IsShuffleModeActive; set => IsTemporaryShuffleModeActive = value; }
+		public bool IsRepeatEnabled { get => IsRepeatModeActive; set => IsTemporaryRepeatModeActive = Settings.RepeatEnabled = value; }
+		public bool IsShuffleEnabled { get => IsShuffleModeActive; set => IsTemporaryShuffleModeActive = Settings.ShuffleEnabled = value; }
 
 		/// <summary>
 		/// The timeblock of the playback schedule that is playing, if one is.
@@ -231,7 +231,7 @@ namespace tordaVel.Player
 
 			playlistAfterCurrent = null;
 			if (startPlaying)
-				PlayPlaylist(playlist, false, fromMedia);
+				PlayPlaylist(playlist, true, fromMedia);
 			else if (playAfterListFinishes)
 				playlistAfterCurrent = playlist;
 			else
@@ -252,7 +252,10 @@ namespace tordaVel.Player
 			LogInfo($"Playing timeblock {timeblock}: {items.Count} of its songs are in the library.");
 
 			playlistAfterCurrent = null;
-			PlayPlaylist(new NowPlayingPlaylist(timeblock.ToString(), items), false);
+			var playlist = new NowPlayingPlaylist(timeblock.ToString(), items);
+			PlayPlaylist(playlist, false);
+			if (CurrentPlaylist != playlist)
+				return;
 
 			ActiveTimeblock = timeblock;
 			ScheduledTimeblockStarted?.Invoke(this, EventArgs.Empty);
@@ -477,6 +480,7 @@ namespace tordaVel.Player
 		/// </summary>
 		public void Stop()
 		{
+			EndTimeblock();
 			currentPlayer?.Pause();
 			queuedPlayer?.Pause();
 			currentPlayer?.Dispose();
@@ -897,8 +901,8 @@ namespace tordaVel.Player
 						else
 						{
 							LogInfo("Couldn't find next item. Repeat is not enabled, binding the whole library as new playlist, and queueing the first item from that.");
-							var library = (IPlaylist)TakePlaylistAfterCurrent() ?? MediaLibrary.CreatePlayAllPlaylist();
-							CurrentPlaylist = new NowPlayingPlaylist(library.Name, library.Items);
+							var library = MediaLibrary.CreatePlayAllPlaylist();
+							CurrentPlaylist = TakePlaylistAfterCurrent() ?? new NowPlayingPlaylist(library.Name, library.Items);
 							nextItem = ActiveItems.First();
 						}
 					}

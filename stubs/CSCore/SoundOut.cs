@@ -139,9 +139,7 @@ namespace CSCore.CoreAudioAPI
 {
 	public enum DataFlow
 	{
-		Render,
-		Capture,
-		All
+		Render
 	}
 
 	public enum DeviceState
@@ -151,9 +149,7 @@ namespace CSCore.CoreAudioAPI
 
 	public enum Role
 	{
-		Console,
-		Multimedia,
-		Communications
+		Multimedia
 	}
 
 	public class MMDevice

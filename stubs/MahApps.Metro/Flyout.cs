@@ -25,7 +25,8 @@ namespace MahApps.Metro.Controls
 		public Flyout()
 		{
 			Visibility = Visibility.Collapsed;
-			Background = Brushes.White;
+			Background = new SolidColorBrush(Color.FromRgb(0x25, 0x25, 0x25));
+			Foreground = Brushes.White;
 			Template = CreateTemplate();
 			Dock();
 		}

@@ -114,10 +114,7 @@ namespace MahApps.Metro.Controls
 
 		void OnTitleBarMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			if (e.ClickCount == 2 && ShowMaxRestoreButton)
-				WindowButtonCommands.ToggleMaximised();
-			else
-				DragMove();
+			DragMove();
 		}
 	}
 

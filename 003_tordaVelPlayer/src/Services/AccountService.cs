@@ -41,9 +41,6 @@ namespace tordaVel.Player.Services {
 
             var authenticating = settings.Username != appUsername || settings.Password != appPassword;
 
-            settings.Username = appUsername;
-            settings.Password = appPassword;
-
             if (authenticating) {
                     var authenticationAttempt = await CreateLoginAttemptAsync(appUsername, appPassword, settings.DeviceID);
                     if (authenticationAttempt != null) {
@@ -164,18 +161,12 @@ namespace tordaVel.Player.Services {
                             var apiLicense = await this.API.GetLicenseForDeviceAsync(settings.DeviceID, cancellationToken);
                             if (apiLicense == null) {
                                 Log.Error("No licence found for this device.");
-                                ClearStoredLicense();
                             }
                             else {
                                 Log.Info("Licence loaded via the API.");
                                 License = new License(apiLicense);
                                 License.ToLocalStorage();
                             }
-                        }
-                        catch (APIException exception) {
-                            // The API answered, and refused this device a licence: no stored licence stands in for it.
-                            Log.Error("The API refused a licence for this device.", exception);
-                            ClearStoredLicense();
                         }
                         catch (Exception exception) {
                             Log.Warning("Error loading licence via the API, so trying via locally-stored data...", exception);
@@ -267,7 +258,7 @@ namespace tordaVel.Player.Services {
                     }
 
                     if (reload) {
-                        // Try login attempt logging with those credentials (either the username/password are not what's needed to authenticate the API, or the API had already been authenticated)
+                        // Try login attempt logging with those credentials, now that they have authenticated the API
                         try {
                             var authenticationAttempt = await CreateLoginAttemptAsync(appUsername, appPassword, settings.DeviceID);
                             if (authenticationAttempt != null) {
@@ -451,11 +442,6 @@ namespace tordaVel.Player.Services {
 
         public string? AuthenticationToken { get; private set; }
         
-        private void ClearStoredLicense() {
-            APIBackedModel<License, API.Models.License>.FromLocalStorage()?.ClearLocalStorage();
-            License = null;
-        }
-
         private async Task<LoginAttempt?> CreateLoginAttemptAsync(string username, string password, string deviceID) {
             LoginAttempt? loginAttempt;
             try {

@@ -152,7 +152,17 @@ namespace tordaVel.Player.Services
 
             using (var file = new FileStream(partPath, FileMode.Create, FileAccess.ReadWrite))
             {
-                await API.DownloadMediaAsync(Settings.DeviceID, item.ID, file, cancellationToken, progressHandler);
+                try
+                {
+                    await API.DownloadMediaAsync(Settings.DeviceID, item.ID, file, cancellationToken, progressHandler);
+                }
+                catch (Exception ex) when (ex is not OperationCanceledException)
+                {
+                    Log.Warning($"The download of {item} failed. Skipping it.", ex);
+                    file.Close();
+                    File.Delete(partPath);
+                    return false;
+                }
 
                 file.Position = 0;
                 var hash = Convert.ToHexString(await SHA256.HashDataAsync(file, cancellationToken));

@@ -29,8 +29,6 @@ namespace tordaVel.Player.Services
         /// </summary>
         Task UnloadAsync(ISettingsService settings);
 
-        Task LinkNewStoreAsync(string publicName, string headlessAccessCode);
-
         Task RefreshPlayerConfigurationAsync(string deviceID);
     }
 }

@@ -12,7 +12,5 @@ namespace tordaVel.Player.Services
         Task<TImage> LoadDefaultArtworkAsync();
 
         Task<ArtworkLoadResult<TImage>> LoadArtworkAsync(IAudioMedia mediaItem, int squareSize, float blurRadius, bool allowMemoryCaching, CancellationToken cancellationToken);
-
-        Task PurgeCacheAsync(CacheSource cacheSource);
     }
 }

@@ -13,7 +13,6 @@ namespace tordaVel.Player.Services
         Version Version { get; }
 
         Task SetSystemClockAsync(ILogger log, DateTimeOffset dateTime);
-        Task CreateSymbolicLinkAsync(ILogger log, string targetPath, string linkPath, bool overwrite);
         Task RebootDeviceAsync(ILogger log, TimeSpan delay);
         Task<long> GetFreeStorageSpaceAsync(string path);
     }

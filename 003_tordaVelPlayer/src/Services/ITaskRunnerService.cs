@@ -10,14 +10,7 @@ namespace tordaVel.Player.Services
     /// </summary>
     public interface ITaskRunnerService
     {
-        Task SendDevicePingAsync();
-        Task CheckSystemClockAccuracyAsync();
-        Task SyncMediaLibraryAsync(ActiveSchedule schedule);
         Task CheckForLogRequestAsync();
-        Task CheckForRebootRequestAsync();
-        Task CheckPlaybackActiveScheduleAsync();
-        Task RefreshPlayerConfigurationAsync();
-        Task UploadTrackedAnalyticsEventsAsync();
 
         void StartRecurringMediaLibrarySync(ILogger log, TimeSpan interval, ActiveSchedule schedule);
         void StartRecurringDevicePing(ILogger log, TimeSpan interval);

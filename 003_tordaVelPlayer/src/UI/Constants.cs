@@ -2,11 +2,11 @@ using System;
 
 namespace tordaVel.Player.UI
 {
-    public static class Constants
-    {
-        /// <summary>
-        /// How long the screens take to move, fade in and fade out.
-        /// </summary>
-        public static readonly TimeSpan ViewControllerAnimationDuration = TimeSpan.FromMilliseconds(300);
-    }
+	public static class Constants
+	{
+		/// <summary>
+		/// How long the screens take to move, fade in and fade out.
+		/// </summary>
+		public static readonly TimeSpan ViewControllerAnimationDuration = TimeSpan.FromMilliseconds(300);
+	}
 }

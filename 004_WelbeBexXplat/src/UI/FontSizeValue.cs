@@ -1,19 +1,16 @@
 namespace WelbeBex.Xplat.UI
 {
 	/// <summary>
-	/// A font size, and the unit it is in.
+	/// A font size.
 	/// </summary>
 	public struct FontSizeValue
 	{
-		public FontSizeValue(float value, FontSizeUnit unit = FontSizeUnit.PlatformDefault)
+		public FontSizeValue(float value)
 		{
 			Value = value;
-			Unit = unit;
 		}
 
 		public float Value { get; }
-
-		public FontSizeUnit Unit { get; }
 
 		public static implicit operator FontSizeValue(float value) => new FontSizeValue(value);
 	}

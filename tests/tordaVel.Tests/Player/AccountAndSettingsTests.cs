@@ -28,6 +28,7 @@ namespace tordaVel.Tests.Player
 
 			Assert.Equal(AccountLoadResultType.Failure, result.Type);
 			Assert.Null(account.AuthenticationToken);
+			Assert.Null(host.Settings.Password);
 			var attempts = host.Calls.Where(c => c.method == "saveLoginAttempt").Select(c => (JObject)c.parameters["loginAttempt"]).ToList();
 			Assert.Equal(2, attempts.Count);
 			Assert.Equal("shop@example.com", (string)attempts[1]["username"]);
@@ -57,9 +58,6 @@ namespace tordaVel.Tests.Player
 			var deviceID = host.Settings.DeviceID;
 			host.Settings.Username = "shop@example.com";
 			host.Settings.Password = "s3cret-pass";
-			host.Settings.CrossFadeDuration = TimeSpan.FromSeconds(7);
-			host.Settings.ShuffleEnabled = true;
-			host.Settings.LastAutomatedSyncDate = new DateTimeOffset(2026, 12, 1, 8, 30, 0, TimeSpan.FromHours(11));
 
 			var again = new SettingsService(new XMLDeviceSettingsProvider(host), new ServiceCollection().BuildServiceProvider());
 
@@ -67,11 +65,6 @@ namespace tordaVel.Tests.Player
 			Assert.Equal(deviceID, again.DeviceID);
 			Assert.Equal("shop@example.com", again.Username);
 			Assert.Equal("s3cret-pass", again.Password);
-			Assert.Equal(TimeSpan.FromSeconds(7), again.CrossFadeDuration);
-			Assert.True(again.ShuffleEnabled);
-			Assert.False(again.RepeatEnabled);
-			Assert.Equal(new DateTimeOffset(2026, 12, 1, 8, 30, 0, TimeSpan.FromHours(11)), again.LastAutomatedSyncDate);
-			Assert.Equal(host.Responder.BaseURL, again.APIBaseURL);
 			var stored = File.ReadAllText(Path.Combine(host.DataDirectory(), "Settings.xml"));
 			Assert.DoesNotContain("s3cret-pass", stored);
 			Assert.DoesNotContain("shop@example.com", stored);

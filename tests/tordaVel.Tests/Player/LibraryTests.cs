@@ -86,7 +86,7 @@ namespace tordaVel.Tests.Player
 			var database = Database(host);
 			var downloads = new AudioMediaDownloadService(NullLogger<AudioMediaDownloadService>.Instance, host, host.Settings, host.API, database, new NETStandardNetworkService());
 			var downloadsRan = new TaskCompletionSource<bool>();
-			downloads.DownloadServiceError += (s, e) => downloadsRan.TrySetResult(true);
+			downloads.DownloadsComplete += (s, e) => downloadsRan.TrySetResult(true);
 			var library = new MediaLibraryService(NullLogger<MediaLibraryService>.Instance, host, host.Settings, host.API, database, new NETStandardPlatformService(), downloads);
 			var changes = new List<MediaLibraryChangedEventArgs>();
 			library.LibraryChanged += (s, e) => changes.Add(e);
@@ -116,7 +116,7 @@ namespace tordaVel.Tests.Player
 		}
 
 		[Fact]
-		public async Task AnItemDownloadsWithProgressAndOnlyAFileOfTheRightHashCountsAsDownloaded()
+		public async Task ItemsDownloadWithProgressAndOnlyAFileOfTheRightHashCountsAsDownloadedWhileAFailedOneIsSkipped()
 		{
 			var good = Encoding.ASCII.GetBytes(new string('a', 5000));
 			var corrupt = Encoding.ASCII.GetBytes(new string('b', 300));
@@ -125,7 +125,8 @@ namespace tordaVel.Tests.Player
 			{
 				"/files/s1.m4a" => (200, good),
 				"/files/s2.m4a" => (200, corrupt),
-				_ => (500, new byte[0]),
+				"/files/s4.m4a" => (200, good),
+				_ => (404, new byte[0]),
 			});
 			using var _ = host;
 			host.Methods["getDownloadableAudioURLForDevice"] = p => new Uri(host.Responder.BaseURL, "files/" + (string)p["audioMediaID"]).AbsoluteUri;
@@ -136,31 +137,34 @@ namespace tordaVel.Tests.Player
 			var s2 = Song("s2", "Coffee", "Ada", "Dawn", 2019, 124);
 			s2["fileHash"] = Convert.ToHexString(SHA256.HashData(good));
 			s2["fileSize"] = corrupt.Length;
-			host.Methods["getPlaylistsForPlayer"] = p => new JArray(Playlist(11, "Morning", 1, false, s1, s2, Song("s3", "Tea", "Bo", "Noon", 2020, 100)));
+			var s4 = Song("s4", "Dusk", "Bo", "Noon", 2020, 80);
+			s4["fileHash"] = s2["fileHash"];
+			s4["fileSize"] = good.Length;
+			host.Methods["getPlaylistsForPlayer"] = p => new JArray(Playlist(11, "Morning", 1, false, s1, s2, Song("s3", "Tea", "Bo", "Noon", 2020, 100), s4));
 			await database.SaveSubscriptionPlaylistsAsync(await host.API.GetPlaylistsAsync("device-1", 0, false, CancellationToken.None));
 
 			var downloads = new AudioMediaDownloadService(NullLogger<AudioMediaDownloadService>.Instance, host, host.Settings, host.API, database, new NETStandardNetworkService());
 			var progress = new List<DownloadProgressEventArgs>();
 			var pending = new List<DownloadsPendingEventArgs>();
-			var failed = new TaskCompletionSource<ErrorEventArgs>();
+			var complete = new TaskCompletionSource<bool>();
 			downloads.DownloadProgressChanged += (s, e) => progress.Add(e);
 			downloads.DownloadsPending += (s, e) => pending.Add(e);
-			downloads.DownloadServiceError += (s, e) => failed.TrySetResult(e);
+			downloads.DownloadsComplete += (s, e) => complete.TrySetResult(true);
 			downloads.Start();
-			var error = await failed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+			await complete.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
-			Assert.Contains("500", error.Message);
 			Assert.Equal("TordaVel-11", pending.Single().Playlists.Single().Key);
 			var last = progress.Last(p => p.MediaItem.ID == "s1.m4a");
 			Assert.Equal((5000L, 5000L), (last.MediaItemProgress.Completed, last.MediaItemProgress.Total));
-			Assert.Equal(6300L, last.PlaylistProgress.Total);
-			var downloaded = (await database.GetAllDownloadedMediaAsync()).Single();
-			Assert.Equal("s1.m4a", downloaded.ID);
-			Assert.Equal(good, File.ReadAllBytes(downloaded.URL.LocalPath));
-			Assert.True(downloaded.IsPlayable);
+			Assert.Equal(11300L, last.PlaylistProgress.Total);
+			var downloaded = (await database.GetAllDownloadedMediaAsync()).ToList();
+			Assert.Equal(new[] { "s1.m4a", "s4.m4a" }, downloaded.Select(i => i.ID).OrderBy(id => id));
+			Assert.Equal(good, File.ReadAllBytes(downloaded[0].URL.LocalPath));
+			Assert.True(downloaded[0].IsPlayable);
 			var playlist = (SubscriptionPlaylist)(await database.GetPlaylistsAsync()).Single();
 			Assert.Equal(new[] { "s2.m4a", "s3.m4a" }, (await database.GetUndownloadedMediaForPlaylistAsync(playlist)).Select(i => i.ID));
-			Assert.Equal(1, database.GetMediaCountForPlaylist(playlist));
+			Assert.Equal(2, database.GetMediaCountForPlaylist(playlist));
+			Assert.Empty(Directory.GetFiles(host.MediaDirectory(), "*.part"));
 			Assert.All(host.Calls.Where(c => c.method == "getDownloadableAudioURLForDevice"), c => Assert.Equal(host.Settings.DeviceID, (string)c.parameters["deviceUDID"]));
 		}
 

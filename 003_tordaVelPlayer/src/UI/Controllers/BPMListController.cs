@@ -29,7 +29,6 @@ namespace tordaVel.Player.UI.Controllers
         {
             var range = Data[rowPath.Row];
             row.TextLabel.Text = range.Name;
-            row.DetailTextLabel.Text = $"{range.Songs.Count} {Strings.MenuSongs.ToLowerInvariant()}";
         }
 
         public override void OnRowActioned(RowPath rowPath)

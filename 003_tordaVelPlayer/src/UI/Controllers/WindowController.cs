@@ -79,12 +79,14 @@ namespace tordaVel.Player.UI.Controllers
         static DataTemplate CreateTitleTemplate()
         {
             var logo = new FrameworkElementFactory(typeof(Image), "WindowTitleLogo");
+            logo.SetValue(NameProperty, "WindowTitleLogo");
             logo.SetValue(DockPanel.DockProperty, Dock.Left);
             logo.SetValue(HeightProperty, 30.0);
             logo.SetValue(MarginProperty, new Thickness(15, 0, 15, 0));
             logo.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
 
             var artistTitleAlbum = new FrameworkElementFactory(typeof(StackPanel), "ArtistTitleAlbum");
+            artistTitleAlbum.SetValue(NameProperty, "ArtistTitleAlbum");
             artistTitleAlbum.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
 
             var layout = new FrameworkElementFactory(typeof(DockPanel));
