@@ -12,7 +12,6 @@ using tordaVel.Player;
 using tordaVel.Player.Models;
 using tordaVel.Player.Services;
 using Xunit;
-using ErrorEventArgs = tordaVel.Player.ErrorEventArgs;
 
 namespace tordaVel.Tests.Player
 {
