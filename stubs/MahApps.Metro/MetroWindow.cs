@@ -147,7 +147,7 @@ namespace MahApps.Metro.Controls
 
 		internal Button MaximiseRestoreButton { get; }
 
-		internal void ToggleMaximised()
+		void ToggleMaximised()
 		{
 			window.WindowState = window.WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized;
 		}
