@@ -38,7 +38,7 @@ namespace tordaVel.API.Models
 		/// <returns></returns>
 		public static (string username, string password) DecodeBasicCredentials(string encodedCredentials)
 		{
-			string[] parts = Encoding.UTF8.GetString(Convert.FromBase64String(encodedCredentials)).Split(':', StringSplitOptions.RemoveEmptyEntries);
+			string[] parts = Encoding.UTF8.GetString(Convert.FromBase64String(encodedCredentials)).Split(':');
 
 			if (parts.Length != 2)
 				throw new FormatException("Invalid HTTP Basic Authorization credentials.");

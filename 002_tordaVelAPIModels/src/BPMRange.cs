@@ -60,6 +60,8 @@ namespace tordaVel.API.Models
                 throw new ArgumentException("Input string not in correct format. Must be like <60, 130-150, 200< etc.");
             if (bpmParts.Length == 1)
             {
+                if (!bpmRangeString.StartsWith("<") && !bpmRangeString.EndsWith("<"))
+                    throw new ArgumentException("Input string not in correct format. Must be like <60, 130-150, 200< etc.");
                 if (bpmRangeString.StartsWith("<")) bpmRange.Maximum = Int32.Parse(bpmParts[0].Trim('<'));
                 if (bpmRangeString.EndsWith("<")) bpmRange.Minimum = Int32.Parse(bpmParts[0].Trim('<'));
             }

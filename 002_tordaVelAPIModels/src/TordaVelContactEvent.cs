@@ -15,6 +15,6 @@ namespace tordaVel.API.Models
 
 
         [JsonProperty("properties"), VisibleTo(AppType.PublicWebsite | AppType.Admin)]
-        public System.Collections.Generic.KeyValuePair<string, string> Properties { get; set; }
+        public System.Collections.Generic.Dictionary<string, string> Properties { get; set; }
     }
 }

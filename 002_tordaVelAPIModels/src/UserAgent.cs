@@ -100,7 +100,7 @@ namespace tordaVel.API.Models
 
                 model.RawValue = userAgentString;
 
-                var match = Regex.Match(userAgentString, @"^(?>tordavel|fitplay)(?>\.(?<platform>headless))?\/(?<appVersion>[\d.]+)[\s\,]\((?<device>[\-a-z\d\s.,()_\/]+)[; ]+(?<os>iOS|Android|Windows|Microsoft Windows|macOS|Linux)+(?<osExtra>[a-z\d\s\.\/\(\)]+)* (?<osVersion>(?>\d+\.?){0,4}); (?>Runtime (?<runtime>[a-z\s\d\.\,\=\/ ]+))*(?>; )*(?>Screen size (?<screenSize>[\dx]+))*(?>[;, ])*(?>(?>density |Scale[ \/])(?<screenDensity>[\d.]+))(?>[;) ])*(?>TimeZone \[(?<timeZone>[\w. \/\(\)]+)\])*", RegexOptions.IgnoreCase);
+                var match = Regex.Match(userAgentString, @"^(?>tordavel|fitplay)(?>\.(?<platform>headless))?\/(?<appVersion>[\d.]+)[\s\,]\((?<device>[\-a-z\d\s.,()_\/]+)[; ]+(?<os>iOS|Android|Windows|Microsoft Windows|macOS|Linux)+(?<osExtra>[a-z\d\s\.\/\(\)]*) (?<osVersion>(?>\d+\.?){0,4}); (?>Runtime (?<runtime>[a-z\s\d\.\,\=\/ ]+))*(?>; )*(?>Screen size (?<screenSize>[\dx]+))*(?>[;, ])*(?>(?>density |Scale[ \/])(?<screenDensity>[\d.]+))(?>[;) ])*(?>TimeZone \[(?<timeZone>[\w. \/\(\)]+)\])*", RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
                     var appVersion = match.Groups["appVersion"]?.Value?.Trim() ?? "";

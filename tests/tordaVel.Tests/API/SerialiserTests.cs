@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using tordaVel.API.Models;
 using Xunit;
@@ -20,6 +21,29 @@ namespace tordaVel.Tests.API
 			Assert.Null(forPlayer["isrc"]);
 			Assert.Equal("Label", (string)forAdmin["recordCompany"]);
 			Assert.Equal("AU123", (string)forAdmin["isrc"]);
+
+			var contactEvent = Model.Deserialise<TordaVelContactEvent>("{\"emailAddress\":\"a@b.c\",\"properties\":{\"source\":\"web\",\"page\":\"pricing\"}}", AppType.Admin);
+			var properties = JObject.Parse(contactEvent.Serialise(AppType.Admin))["properties"];
+			Assert.Equal("web", (string)properties["source"]);
+			Assert.Equal("pricing", (string)properties["page"]);
+		}
+
+		[Fact]
+		public void AUserAgentIsReadIntoItsPartsAndOneThatNearlyMatchesIsGivenUpAtOnce()
+		{
+			var userAgent = UserAgent.Parse("tordaVel/3.2.1.400 (HP HP ProDesk; Microsoft Windows 10.0.19045; Runtime .NETCoreApp,Version=v10.0,WPF; Screen size 1920x1080; density 1.00; TimeZone [AUS Eastern Standard Time])");
+
+			Assert.Equal(UserAgentPlatform.Windows, userAgent.Platform);
+			Assert.Equal("Windows", userAgent.OperatingSystem);
+			Assert.Equal(new Version(10, 0, 19045), userAgent.OperatingSystemVersion);
+			Assert.Equal(new Version(3, 2, 1, 400), userAgent.AppVersion);
+			Assert.Equal("HP ProDesk", userAgent.Device);
+			Assert.Equal(".NETCoreApp,Version=v10.0", userAgent.Runtime);
+			Assert.Equal("AUS Eastern Standard Time", userAgent.TimeZone);
+
+			var nearMiss = Task.Run(() => UserAgent.Parse("tordaVel/3.2.1.400 (HP ProDesk; Windows 10.0.19045 (Build 19045 Service Pack 1 Enterprise)); Runtime"));
+			Assert.True(nearMiss.Wait(TimeSpan.FromSeconds(5)));
+			Assert.Null(nearMiss.Result.OperatingSystem);
 		}
 
 		[Fact]
