@@ -45,7 +45,18 @@ namespace tordaVel.API.Client
         /// <summary>
         /// The operation timeout for individual API calls.
         /// </summary>
-        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(100);
+        public TimeSpan Timeout
+        {
+            get => this.timeout;
+            set
+            {
+                this.timeout = value;
+                this.rpcClient.Timeout = value;
+                this.restClient.Timeout = value;
+            }
+        }
+
+        private TimeSpan timeout = TimeSpan.FromSeconds(100);
 
         private ILogger Log { get; }
 
@@ -64,6 +75,7 @@ namespace tordaVel.API.Client
 
             this.restClient = new HTTPClient(baseURL, messageHandler, proxy);
             this.restClient.DefaultRequestHeaders.Add("X-App-Type", appType.ToString());
+            this.restClient.Timeout = Timeout;
 
             this.baseURL = baseURL;
             this.appType = appType;
@@ -348,6 +360,7 @@ namespace tordaVel.API.Client
             }
 
             var httpResponse = await this.restClient.GetAsync(new Uri(this.BaseURL.AbsoluteUri + "media/" + mediaID + "/artwork" + queryString), requestContext?.CancellationToken ?? CancellationToken.None);
+            httpResponse.EnsureSuccessStatusCode();
 
             var data = await httpResponse.Content.ReadAsStreamAsync();
 
@@ -483,7 +496,7 @@ namespace tordaVel.API.Client
             methodParameters["singleClientTestID"] = singleClientTestID;
             methodParameters["processDate"] = processDate;
 
-            await this.InvokeMethodAsync("processRenewals2", methodParameters, requestContext).ConfigureAwait(false);
+            await this.InvokeMethodAsync("sendClientSummaryEmail", methodParameters, requestContext).ConfigureAwait(false);
         }
 
         public async Task<bool> IsClientUserAdminUsernameUniqueAsync(string username, int? clientUserIDToIgnore = default, RequestContext requestContext = null)
@@ -757,7 +770,7 @@ namespace tordaVel.API.Client
             request.Headers.Add("X-LogDataName", logDataName);
             request.Content = new StreamContent(logDataStream);
 
-            var response = await restClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+            using var response = await restClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, requestContext?.CancellationToken ?? CancellationToken.None);
 
             return response.IsSuccessStatusCode;
         }

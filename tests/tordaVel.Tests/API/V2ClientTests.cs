@@ -23,9 +23,11 @@ namespace tordaVel.Tests.API
 
 			public HttpRequestMessage Request { get; private set; }
 			public string Body { get; private set; }
+			public TimeSpan Delay { get; set; }
 
 			protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 			{
+				await Task.Delay(Delay, cancellationToken);
 				Request = request;
 				Body = request.Content == null ? null : await request.Content.ReadAsStringAsync();
 				return respond(request);
@@ -61,6 +63,9 @@ namespace tordaVel.Tests.API
 			client.RemoveCredentials();
 			await client.GetLicenseForDeviceAsync("device-1");
 			Assert.Null(handler.Request.Headers.Authorization);
+
+			await client.SendClientSummaryEmailAsync(true, 3, null);
+			Assert.Equal("sendClientSummaryEmail", (string)JObject.Parse(handler.Body)["method"]);
 		}
 
 		[Fact]
@@ -74,6 +79,11 @@ namespace tordaVel.Tests.API
 
 			var notJSON = new V2Client(BaseURL, AppType.Player, null, new Handler(_ => JSON("<html>Bad gateway</html>")));
 			Assert.Equal("<html>Bad gateway</html>", (await Assert.ThrowsAsync<APIException>(() => notJSON.IsSubscriptionCurrentAsync(1))).Message);
+
+			var slow = new V2Client(BaseURL, AppType.Player, null, new Handler(_ => JSON("{\"result\":true}")) { Delay = TimeSpan.FromSeconds(3) });
+			slow.Timeout = TimeSpan.FromMilliseconds(200);
+			await Assert.ThrowsAsync<TaskCanceledException>(() => slow.IsSubscriptionCurrentAsync(1));
+			await Assert.ThrowsAsync<TaskCanceledException>(() => slow.GetClientLogoAsync(7, ClientLogoType.Dark));
 		}
 
 		[Fact]
@@ -103,6 +113,9 @@ namespace tordaVel.Tests.API
 			Assert.Equal(logo, received.ToArray());
 			Assert.Equal(HttpMethod.Get, handler.Request.Method);
 			Assert.Equal("http://127.0.0.1:9/api/clients/7/logo-dark?width=120&height=60", handler.Request.RequestUri.AbsoluteUri);
+
+			var missing = new V2Client(BaseURL, AppType.Player, null, new Handler(_ => new HttpResponseMessage(HttpStatusCode.NotFound) { Content = new StringContent("Not found") }));
+			await Assert.ThrowsAsync<HttpRequestException>(() => missing.GetAudioMediaArtworkAsync("m1", 300));
 		}
 	}
 }
