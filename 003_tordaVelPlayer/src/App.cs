@@ -69,7 +69,7 @@ namespace tordaVel.Player
 
             if(!mutex.WaitOne(0, false))
             {
-                var instance = Process.GetProcessesByName("tordaVel").FirstOrDefault();
+                var instance = Process.GetProcessesByName("tordaVel").FirstOrDefault(p => p.Id != Environment.ProcessId);
                 if(instance is object)
                 {
                     var handle = instance.MainWindowHandle;

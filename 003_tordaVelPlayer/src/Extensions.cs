@@ -63,20 +63,25 @@ namespace tordaVel.Player
 
                     process.Start();
 
-                    string outputString = process.StandardOutput.ReadToEnd()?.Trim()?.Replace("\0", "");
-                    string errorString = process.StandardError.ReadToEnd()?.Trim()?.Replace("\0", "");
-
-                    if (string.IsNullOrWhiteSpace(outputString)) outputString = null;
-                    if (string.IsNullOrWhiteSpace(errorString)) errorString = null;
+                    // Both streams are read while the process runs, so neither fills up and blocks it.
+                    var outputRead = process.StandardOutput.ReadToEndAsync();
+                    var errorRead = process.StandardError.ReadToEndAsync();
 
                     if (maximumTime != null)
                     {
                         if (maximumTime.Value.TotalMilliseconds > int.MaxValue)
                             maximumTime = TimeSpan.FromMilliseconds(int.MaxValue);
-                        process.WaitForExit((int)maximumTime.Value.TotalMilliseconds);
+                        if (!process.WaitForExit((int)maximumTime.Value.TotalMilliseconds))
+                            process.Kill(true);
                     }
                     else
                         process.WaitForExit();
+
+                    string outputString = outputRead.Result?.Trim()?.Replace("\0", "");
+                    string errorString = errorRead.Result?.Trim()?.Replace("\0", "");
+
+                    if (string.IsNullOrWhiteSpace(outputString)) outputString = null;
+                    if (string.IsNullOrWhiteSpace(errorString)) errorString = null;
 
                     if (outputString != null) log?.Info(outputString);
                     if (errorString != null) log?.Error(errorString);

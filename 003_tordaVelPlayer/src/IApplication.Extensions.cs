@@ -12,7 +12,7 @@ namespace tordaVel.Player
         public static string UserAgent(this IApplication application, IHardwareInfo hardware, IPlatformService platform)
         {
             var targetFramework = Assembly.GetEntryAssembly()?.GetCustomAttribute<TargetFrameworkAttribute>()?.FrameworkName;
-            string runtimeFramework = $"{targetFramework},WPF";
+            string runtimeFramework = targetFramework == null ? null : $"{targetFramework},WPF";
             if (string.IsNullOrWhiteSpace(runtimeFramework)) runtimeFramework = RuntimeInformation.FrameworkDescription;
 
             var userAgent = $"tordaVel/{application.Version} ({hardware.DeviceDescription}; {platform.Name} {platform.Version}; Runtime {runtimeFramework}; Screen size {hardware.ScreenWidthPixels}x{hardware.ScreenHeightPixels}; density {hardware.ScreenDensity:0.00}; TimeZone [{TimeZoneInfo.Local.Id}])";

@@ -129,6 +129,7 @@ namespace tordaVel.Player
 		private readonly CompressorManager compressor = new CompressorManager();
 		private PlaybackItem currentPlaybackItem, queuedPlaybackItem, lastPlaybackSongBeforeSpecial;
 		private IAudioPlayer currentPlayer, queuedPlayer;
+		private readonly Lock playItemLock = new Lock();
 		private bool isFirstPlayback = true, isNativePlayerPlaying;
 
 		private readonly HashSet<string> invalidMedia = new HashSet<string>();
@@ -644,6 +645,8 @@ namespace tordaVel.Player
 		{
 			return Task.Run(() =>
 			{
+				// One item is set up at a time, so a second skip waits for the first rather than making a second player.
+				using var playItemScope = playItemLock.EnterScope();
 				LogInfo($"Setting up playback of new {nameof(item)} {item}.");
 
 				// Destroy current and any queued player
@@ -783,8 +786,15 @@ namespace tordaVel.Player
 
 		private void PreviousImpl()
 		{
+			var player = currentPlayer;
+			if (player == null)
+			{
+				LogInfo($"No current audio player to go back from.");
+				return;
+			}
+
 			// If we've only just started playback (within a few seconds), start playing the previous song as per other music players.
-			if (currentPlayer.Position < TimeSpan.FromSeconds(4))
+			if (player.Position < TimeSpan.FromSeconds(4))
 			{
 				LogInfo($"We've only just started playing this item, so starting playback of the previous item as per other music players.");
 				var previousItem = FindPreviousItem();
@@ -916,6 +926,7 @@ namespace tordaVel.Player
 					if (queuedPlayer != null)
 					{
 						ConfigureSignalProcessing(queuedPlayer, nextItem, true, true);
+						previouslyFoundNextItem = null;		// It loaded, so finding it again (Next pressed) is no loop.
 					}
 					else
 					{

@@ -65,6 +65,7 @@ namespace tordaVel.Player
         public const string PlaylistDetailRemoveSongLabel = "Remove from {0}";
         public const string PlaylistDetailClearSongsAlertButtonLabel = "Clear songs";
         public const string PlaylistDetailDeletePlaylistAlertButtonLabel = "Delete playlist";
+        public const string PlaylistDetailRenamePlaylistButtonTitle = "Rename playlist";
         public const string PlaylistEditAddSongsControllerTitle = "Add songs";
         public const string PlaylistEditAddAllSongsButtonLabel = "All songs";
         public const string PlaylistEditAddPlaylistsControllerTitle = "Add from playlists";

@@ -63,7 +63,7 @@ namespace CSCore.Codecs
 	{
 		public static CodecFactory Instance { get; } = new CodecFactory();
 
-		public IWaveSource GetCodec(string url) => new FileWaveSource(File.OpenRead(new Uri(url).LocalPath));
+		public IWaveSource GetCodec(string filename) => new FileWaveSource(File.OpenRead(filename));
 	}
 }
 

@@ -106,7 +106,7 @@ namespace tordaVel.Player.Audio
             {
                 case AudioContainerFormat.M4A: rawWaveSource = new AacDecoder(File.OpenRead(path)); break;
                 case AudioContainerFormat.MP3: rawWaveSource = new DmoMp3Decoder(File.OpenRead(path)); break;
-                default: rawWaveSource = CodecFactory.Instance.GetCodec(audioURL); break;
+                default: rawWaveSource = CodecFactory.Instance.GetCodec(path); break;
             }
 
             if (rawWaveSource == null) throw new Exception($"Couldn't load codec for file at URL {audioURL}.");

@@ -28,7 +28,7 @@ namespace tordaVel.Player.Models
 			// All time handled in local device timezone. State, timezone delineation does not apply within device context.
 			dateTime = dateTime.ToLocalTime();
 
-			DateTime localDate = DateTime.Today;
+			DateTime localDate = dateTime.Date;
 			var today = (DateTimeOffset)localDate;
 
 			var todaysSchedule = APIModel.Items.Where((i) => i.DayOfWeek == today.DayOfWeek)
@@ -102,7 +102,7 @@ namespace tordaVel.Player.Models
 			}
 			TimeSpan storeTimezoneOffset = storeTimeZone.GetUtcOffset(DateTimeOffset.UtcNow);
 
-			DateTime localDate = DateTime.Today;
+			DateTime localDate = dateTime.LocalDateTime.Date;
 			var today = ((DateTimeOffset)localDate).ToOffset(storeTimezoneOffset);
 			dateTime = dateTime.ToOffset(storeTimezoneOffset);
 			//Account for difference when converting to store timezone

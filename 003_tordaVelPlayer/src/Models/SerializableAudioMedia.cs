@@ -31,7 +31,7 @@ namespace tordaVel.Player.Models
         public float VolumeOffset { get; set; }
         public float AdjustedVolume { get; set; }
         public TimeSpan Duration { get; set; }
-        public bool IsPlayable => (URL?.Scheme == "ipod-library" ? true : File.Exists(URL.LocalPath));
+        public bool IsPlayable => (URL?.Scheme == "ipod-library" ? true : File.Exists(URL?.LocalPath));
         public bool IsAdvertisement { get; set; }        
         #endregion
     }

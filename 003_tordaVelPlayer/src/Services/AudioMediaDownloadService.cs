@@ -49,14 +49,15 @@ namespace tordaVel.Player.Services
         {
             lock (runLock)
             {
-                if (run != null && !run.IsCompleted)
+                if (run != null && !run.IsCompleted && !cancellation.IsCancellationRequested)
                 {
                     runAgain = true;
                     return;
                 }
                 cancellation = new CancellationTokenSource();
                 var token = cancellation.Token;
-                run = Task.Run(() => RunAsync(token));
+                var stoppedRun = run ?? Task.CompletedTask;    // A stopped run that hasn't ended yet ends before this one starts.
+                run = Task.Run(async () => { await stoppedRun; await RunAsync(token); });
             }
         }
 

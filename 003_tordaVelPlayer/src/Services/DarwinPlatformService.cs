@@ -43,9 +43,9 @@ namespace tordaVel.Player.Services
         /// <returns>string</returns>
         public static string GetSystemProperty(string property)
         {
-            IntPtr intptr = Marshal.AllocHGlobal(4);
+            IntPtr intptr = Marshal.AllocHGlobal(IntPtr.Size);
             var result = sysctlbyname(property, IntPtr.Zero, intptr, IntPtr.Zero, 0);
-            IntPtr UString = Marshal.AllocHGlobal(Marshal.ReadInt32(intptr));
+            IntPtr UString = Marshal.AllocHGlobal(Marshal.ReadIntPtr(intptr));
             result = sysctlbyname(property, UString, intptr, IntPtr.Zero, 0);
             return Marshal.PtrToStringAnsi(UString);
         }

@@ -41,7 +41,7 @@ namespace tordaVel.Player.Services
             return await Task.Run(() =>
             {
                 var drives = DriveInfo.GetDrives();
-                foreach (var drive in drives)
+                foreach (var drive in drives.OrderByDescending(d => d.RootDirectory.FullName.Length))
                 {
                     if (path.StartsWith(drive.RootDirectory.FullName, StringComparison.InvariantCulture) == true
                         && drive.AvailableFreeSpace > 0)

@@ -49,7 +49,10 @@ namespace tordaVel.Player.Services
 			{
 				throw new ArgumentNullException(nameof(key));
 			}
-			return XML.Root.Element(key)?.Value;
+			lock (storeLock)
+			{
+				return XML.Root.Element(key)?.Value;
+			}
 		}
 
 		private void Set(string key, string value)
@@ -59,23 +62,26 @@ namespace tordaVel.Player.Services
 			{
 				throw new ArgumentNullException(nameof(key));
 			}
-			var element = XML.Root.Element(key);
-			if (value != null)
+			lock (storeLock)
 			{
-				if (element == null)
+				var element = XML.Root.Element(key);
+				if (value != null)
 				{
-					element = new XElement(key);
-					XML.Root.Add(element);
+					if (element == null)
+					{
+						element = new XElement(key);
+						XML.Root.Add(element);
+					}
+
+					element.Value = value;
+				}
+				else if (element != null)
+				{
+					element.Remove();
 				}
 
-				element.Value = value;
+				SaveToStore();
 			}
-			else if (element != null)
-			{
-				element.Remove();
-			}
-
-			SaveToStore();
 		}
 
 		private void SaveToStore()

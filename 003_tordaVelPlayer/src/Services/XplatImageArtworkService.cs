@@ -274,8 +274,8 @@ namespace tordaVel.Player.Services
                     }
 
 
-                    // Blur.
-                    if (blurRadius > 0)
+                    // Blur, unless it's the blurred image from the disk cache.
+                    if (blurRadius > 0 && source != CacheSource.Storage)
                     {
                         var blurredImage = await BlurImageAsync(image, blurRadius, cancellationToken);
                         if (blurredImage != image)

@@ -14,7 +14,7 @@ using Xunit;
 namespace tordaVel.Tests.Player
 {
 	/// <summary>
-	/// What the player sends the API in the background: tracked events and logs.
+	/// What the player does in the background: tracked events and logs sent to the API, and commands run on the device.
 	/// </summary>
 	public class BackgroundTests
 	{
@@ -44,6 +44,16 @@ namespace tordaVel.Tests.Player
 			Assert.Equal(new[] { 1, 2, 3, 4 }, events.Select(e => (int)e["type"]));
 			Assert.Equal(new[] { "played.m4a", "liked.m4a", "blocked.m4a", "broken.m4a" }, events.Select(e => (string)e["data"]));
 			Assert.All(events, e => Assert.Equal(host.Settings.DeviceID, (string)e["udid"]));
+		}
+
+		[Fact]
+		public async Task AProcessIsReadWhileItRunsAndStoppedAtItsMaximumTime()
+		{
+			var chatty = await Shell.ExecuteAsync("/bin/sh", "-c \"/usr/bin/head -c 200000 /dev/zero >&2; echo done\"").WaitAsync(TimeSpan.FromSeconds(10));
+			Assert.Equal("done", chatty.Output);
+
+			var slow = await Shell.ExecuteAsync("/bin/sh", "-c \"echo started; /usr/bin/sleep 30\"", maximumTime: TimeSpan.FromMilliseconds(500)).WaitAsync(TimeSpan.FromSeconds(10));
+			Assert.Equal("started", slow.Output);
 		}
 
 		[Fact]

@@ -105,6 +105,8 @@ namespace tordaVel.Tests.Player
 			var undownloaded = await database.GetUndownloadedMediaForPlaylistAsync((SubscriptionPlaylist)stored[1]);
 			Assert.Equal(new[] { "s1.m4a", "s2.m4a" }, undownloaded.Select(i => i.ID));
 			Assert.Equal(3, library.GetUndownloadedItemCount());
+			// The free space it tells the API of is that of the volume the folder is on, even one mounted inside another.
+			Assert.Equal(new DriveInfo("/dev/shm").AvailableFreeSpace, await new NETStandardPlatformService().GetFreeStorageSpaceAsync("/dev/shm/tordaVel"));
 
 			host.Methods["getPlaylistsForPlayer"] = p => new JArray(Playlist(11, "Morning", 2, false, Song("s2", "Coffee (Live)", "Ada", "Dawn", 2019, 124, "Jazz")));
 			var third = await library.SyncPlaylistsAsync();
@@ -165,6 +167,41 @@ namespace tordaVel.Tests.Player
 			Assert.Equal(2, database.GetMediaCountForPlaylist(playlist));
 			Assert.Empty(Directory.GetFiles(host.MediaDirectory(), "*.part"));
 			Assert.All(host.Calls.Where(c => c.method == "getDownloadableAudioURLForDevice"), c => Assert.Equal(host.Settings.DeviceID, (string)c.parameters["deviceUDID"]));
+		}
+
+		[Fact]
+		public async Task DownloadsStartedAgainRightAfterAStopRunOnceTheStoppedRunHasEnded()
+		{
+			var requested = new SemaphoreSlim(0);
+			var release = new ManualResetEventSlim();
+			var audio = Encoding.ASCII.GetBytes("audio");
+			PlayerHost host = null;
+			host = new PlayerHost(other: request =>
+			{
+				requested.Release();
+				release.Wait();
+				return (200, audio);
+			});
+			using var _ = host;
+			host.Methods["getDownloadableAudioURLForDevice"] = p => new Uri(host.Responder.BaseURL, "files/" + (string)p["audioMediaID"]).AbsoluteUri;
+			var song = Song("s1", "Sunrise", "Ada", "Dawn", 2019, 92);
+			song["fileHash"] = Convert.ToHexString(SHA256.HashData(audio));
+			song["fileSize"] = audio.Length;
+			host.Methods["getPlaylistsForPlayer"] = p => new JArray(Playlist(11, "Morning", 1, false, song));
+			var database = Database(host);
+			await database.SaveSubscriptionPlaylistsAsync(await host.API.GetPlaylistsAsync("device-1", 0, false, CancellationToken.None));
+			var downloads = new AudioMediaDownloadService(NullLogger<AudioMediaDownloadService>.Instance, host, host.Settings, host.API, database, new NETStandardNetworkService());
+			var complete = new TaskCompletionSource<bool>();
+			downloads.DownloadsComplete += (s, e) => complete.TrySetResult(true);
+
+			downloads.Start();
+			await requested.WaitAsync(TimeSpan.FromSeconds(10));
+			downloads.Stop();
+			downloads.Start();
+			release.Set();
+			await complete.Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+			Assert.Equal("s1.m4a", (await database.GetAllDownloadedMediaAsync()).Single().ID);
 		}
 
 		[Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Logging.Abstractions;
 using tordaVel.Player;
 using tordaVel.Player.Audio;
+using tordaVel.Player.Services;
 using Xunit;
 using APISchedule = tordaVel.API.Models.ActiveSchedule;
 using ActiveSchedule = tordaVel.Player.Models.ActiveSchedule;
@@ -10,7 +12,7 @@ using ActiveSchedule = tordaVel.Player.Models.ActiveSchedule;
 namespace tordaVel.Tests.Player
 {
 	/// <summary>
-	/// The rules playback follows: the weekly schedule and its timeblocks, volume ramps, and position tracking.
+	/// The rules playback follows: the weekly schedule and its timeblocks, loading audio, volume ramps, and position tracking.
 	/// </summary>
 	public class PlaybackRulesTests
 	{
@@ -37,6 +39,8 @@ namespace tordaVel.Tests.Player
 			Assert.False(schedule.IsActive(Today.AddHours(18)));
 			Assert.True(schedule.IsActive(Today.AddHours(1)));
 			Assert.False(schedule.IsActive(Today.AddHours(3)));
+			Assert.True(schedule.IsActive(Today.AddDays(7).AddHours(10)));
+			Assert.False(schedule.IsActive(Today.AddDays(1).AddHours(23)));
 		}
 
 		[Fact]
@@ -49,6 +53,7 @@ namespace tordaVel.Tests.Player
 			Assert.Equal(new[] { "s1.m4a" }, active.Value.Timeblock.Songs);
 			Assert.Equal(new DateTimeOffset(Today.AddHours(11)), active.Value.TimeblockEnd);
 			Assert.Null(schedule.GetActiveTimeblock(Today.AddHours(12), TimeZoneInfo.Local.Id));
+			Assert.Equal(new DateTimeOffset(Today.AddDays(7).AddHours(11)), schedule.GetActiveTimeblock(Today.AddDays(7).AddHours(10), TimeZoneInfo.Local.Id).Value.TimeblockEnd);
 			Assert.NotNull(schedule.GetActiveTimeblock(Today.AddHours(10), "Nowhere/Atlantis"));
 
 			// Ten in the morning in Tokyo is in the timeblock there, and, where the device's clock is elsewhere, not at home.
@@ -98,6 +103,27 @@ namespace tordaVel.Tests.Player
 			public event EventHandler TrackCompleted;
 			public event EventHandler<ErrorEventArgs> PlaybackFailed;
 			public void Dispose() { }
+		}
+
+		[Fact]
+		public void ThePlayerLoadsAudioByItsFileURLAndPlaysIt()
+		{
+			var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"tordaVel-{Guid.NewGuid()}.wav");
+			var samples = new byte[8000 * 2];
+			using (var wav = new System.IO.BinaryWriter(System.IO.File.Create(path)))
+			{
+				wav.Write("RIFF"u8); wav.Write(36 + samples.Length); wav.Write("WAVEfmt "u8); wav.Write(16);
+				wav.Write((short)1); wav.Write((short)1); wav.Write(8000); wav.Write(8000); wav.Write((short)1); wav.Write((short)8);
+				wav.Write("data"u8); wav.Write(samples.Length); wav.Write(samples);
+			}
+			using var player = new CSCorePlayer(NullLogger<CSCorePlayer>.Instance, new CSCoreAudioIOService(NullLogger<CSCoreAudioIOService>.Instance));
+
+			player.LoadAudio(new Uri(path).AbsoluteUri);
+			player.Play();
+
+			Assert.Equal(2, player.Duration.TotalSeconds, 1);
+			Assert.True(player.IsPlaying);
+			System.IO.File.Delete(path);
 		}
 
 		[Fact]

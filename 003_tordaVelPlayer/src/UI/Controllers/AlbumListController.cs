@@ -139,6 +139,7 @@ namespace tordaVel.Player.UI.Controllers
             }
 
             row.ImageView.BackgroundColour = BrandColour.DarkGrey;
+            (row as tordaVel.Player.UI.Views.ListViewRow).Tag = album;    // A reused row takes no artwork of the album it showed before.
             row.TextLabel.Text = album.Title;
             row.DetailTextLabel.Text = album.Artist;
 
@@ -152,7 +153,11 @@ namespace tordaVel.Player.UI.Controllers
             {
                 var artworkResult = await ArtworkService.LoadArtworkAsync<Image>(album.Songs.FirstOrDefault(), imagePixelSize);
 
-                Async.DoOnMain(() => BindResultImage(artworkResult, row));
+                Async.DoOnMain(() =>
+                {
+                    if ((row as tordaVel.Player.UI.Views.ListViewRow).Tag == album)
+                        BindResultImage(artworkResult, row);
+                });
             });
             
         }

@@ -140,7 +140,7 @@ namespace tordaVel.Player.UI.Controllers
             {
 				var newPendingDownloadCount = MediaLibrary.GetUndownloadedItemCount();
 
-                if (0 == pendingDownloadCount || newPendingDownloadCount < pendingDownloadCount)
+                if (newPendingDownloadCount != pendingDownloadCount)
                 {
 					pendingDownloadCount = newPendingDownloadCount;
                     menuList.NotifyDataChanged();

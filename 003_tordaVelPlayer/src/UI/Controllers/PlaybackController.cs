@@ -127,9 +127,10 @@ namespace tordaVel.Player.UI.Controllers
         {
             base.ViewDidLoadNative();
 
-            if (ArtistTitleAlbumLayout == null)
+            var artistTitleAlbumLayout = (Application as System.Windows.Application)!.MainWindow.FindDescendant<StackPanel>("ArtistTitleAlbum");
+            if (ArtistTitleAlbumLayout != artistTitleAlbumLayout)   // Once per main window: a window opened after a log-out has its own.
             {
-                ArtistTitleAlbumLayout = (Application as System.Windows.Application)!.MainWindow.FindDescendant<StackPanel>("ArtistTitleAlbum");
+                ArtistTitleAlbumLayout = artistTitleAlbumLayout;
                 ArtistTitleAlbumLayout.VerticalAlignment = VerticalAlignment.Center;
 
                 trackArtistLabel.AsNative<XLabel>(view =>
@@ -986,6 +987,8 @@ namespace tordaVel.Player.UI.Controllers
             PlaybackEngine.Instance.PlaybackPaused -= OnPlaybackPaused;
             PlaybackEngine.Instance.MediaChanged -= OnMediaChanged;
             PlaybackEngine.Instance.PositionChanged -= OnPlaybackPositionChanged;
+            PlaybackEngine.Instance.ScheduledTimeblockStarted -= OnScheduledTimeblockStarted;
+            PlaybackEngine.Instance.ScheduledTimeblockEnded -= OnScheduledTimeblockEnded;
             AudioIO.OutputVolumeChanged -= OnOutputVolumeChanged;
             Application.DebugModeChanged -= OnDebugModeChanged;
 

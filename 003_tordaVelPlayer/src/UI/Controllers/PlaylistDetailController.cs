@@ -29,7 +29,7 @@ namespace tordaVel.Player.UI.Controllers
         protected IPlaylist Playlist
         {
             get { return playlist; }
-            set { playlist = value; }
+            set { playlist = value; dynamicPlaylist = null; }
         }
 
         public PlaylistDetailController(IPlaylist playlist)
@@ -113,6 +113,32 @@ namespace tordaVel.Player.UI.Controllers
                                     };
                                     menu.Items.Add(item);
                                 }
+                            }
+
+                            if (Playlist.CanRename)
+                            {
+                                var item = new MenuItem
+                                {
+                                    Header = Strings.PlaylistDetailRenamePlaylistButtonTitle
+                                };
+                                item.Click += (a, b) =>
+                                {
+                                    RenamePlaylist();
+                                };
+                                menu.Items.Add(item);
+                            }
+
+                            if (Playlist.CanDelete)
+                            {
+                                var item = new MenuItem
+                                {
+                                    Header = Strings.PlaylistDetailDeletePlaylistAlertButtonLabel
+                                };
+                                item.Click += (a, b) =>
+                                {
+                                    DeletePlaylist();
+                                };
+                                menu.Items.Add(item);
                             }
 
                             menu.PlacementTarget = (FrameworkElement)sender;

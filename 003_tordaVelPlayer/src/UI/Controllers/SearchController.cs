@@ -139,6 +139,7 @@ namespace tordaVel.Player.UI.Controllers
 
             row.ImageView.Image = null;
             (row as Views.ListViewRow).AccessoryImage = Views.ListViewRow.PlayDisclosureImage;
+            (row as Views.ListViewRow).Tag = result;    // A reused row takes no artwork of the result it showed before.
 
             // Load the artwork
             if (result.HasThumbnail)
@@ -158,7 +159,8 @@ namespace tordaVel.Player.UI.Controllers
                     var artworkResult = await ArtworkService.LoadArtworkAsync<Image>(artworkSong, rowHeight);
                     Async.DoOnMain(() =>
                     {
-                        BindResultImage(artworkResult, row);
+                        if ((row as Views.ListViewRow).Tag == result)
+                            BindResultImage(artworkResult, row);
                     });
                 });
             }
