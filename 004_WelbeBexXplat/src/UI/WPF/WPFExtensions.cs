@@ -17,7 +17,7 @@ namespace WelbeBex.Xplat.UI.WPF
         public static float GetWidth(this FrameworkElement view)
         {
             var width = view.ActualWidth;
-            if (width == 0)
+            if (width == 0 && !double.IsNaN(view.Width))
                 width = view.Width;
             return (float)width;
         }
@@ -28,7 +28,7 @@ namespace WelbeBex.Xplat.UI.WPF
         public static float GetHeight(this FrameworkElement view)
         {
             var height = view.ActualHeight;
-            if (height == 0)
+            if (height == 0 && !double.IsNaN(view.Height))
                 height = view.Height;
             return (float)height;
         }
@@ -71,10 +71,10 @@ namespace WelbeBex.Xplat.UI.WPF
             {
                 for (var i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
                 {
-                    var child = (FrameworkElement)VisualTreeHelper.GetChild(parent, i);
+                    var child = VisualTreeHelper.GetChild(parent, i) as FrameworkElement;
                     if (child is TElement)
                         descendants.Add((TElement)child);
-                    else if (child != null)
+                    if (child != null)
                         finder(child);
                 }
             };

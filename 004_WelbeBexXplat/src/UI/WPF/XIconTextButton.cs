@@ -58,6 +58,7 @@ namespace WelbeBex.Xplat.UI.WPF
         protected override void OnMouseMove(System.Windows.Input.MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            this.Background = this.HighlightedBackgroundColour;
             if (this.highlightedTextColour != null)
             {
                 this.LabelView.TextColour = this.highlightedTextColour.Value;
@@ -71,6 +72,7 @@ namespace WelbeBex.Xplat.UI.WPF
         protected override void OnMouseLeave(System.Windows.Input.MouseEventArgs e)
         {
             base.OnMouseLeave(e);
+            this.Background = this.backgroundColour;
             this.LabelView.TextColour = this.TextColour;
             this.IconView.Image = this.icon;
         }

@@ -357,10 +357,10 @@ namespace WelbeBex.Xplat.UI.WPF
 					}
 
 					if (current == rowPath)
-						break;
+						return result;
 				}
 
-				return result;
+				return -1;
 			}
 		}
 	}

@@ -192,13 +192,13 @@ namespace WelbeBex.Xplat.UI.WPF
 			get { return accessoryView as IView; }
 			set {
 				if (value != null && !(value is FrameworkElement)) {
-					throw new ArgumentException("value", "AccessoryView must be a FrameworkElement subclass.");
+					throw new ArgumentException("AccessoryView must be a FrameworkElement subclass.", "value");
 				}
 
 				accessoryHolder.Children.Clear();
 
+				accessoryView = (FrameworkElement)value;
 				if (value != null) {
-					accessoryView = (FrameworkElement)value;
 					accessoryHolder.Children.Add(accessoryView);
 				}
 			}

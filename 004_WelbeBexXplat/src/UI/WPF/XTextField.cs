@@ -211,7 +211,8 @@ namespace WelbeBex.Xplat.UI.WPF
 			set
 			{
 				this.textBox.Text = value;
-				this.passwordBox.Password = value;
+				if (this.passwordBox.Password != value)    // Set along with the text, unless the text didn't change
+					this.passwordBox.Password = value;
 			}
 		}
 
