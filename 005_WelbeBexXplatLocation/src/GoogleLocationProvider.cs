@@ -102,7 +102,7 @@ namespace WelbeBex.Xplat.Location
 						this.Logger.Error($"Failed to load location via Google Geolocation API. Reponse: {obj}");
 					}
 				}
-				catch (Exception e)
+				catch (Exception e) when (!(e is OperationCanceledException))
 				{
 					this.Logger.Error($"Failed to load location via Google Geolocation API. Check exception.", e);
 				}

@@ -26,9 +26,9 @@ namespace WelbeBex.Xplat.Location
 		{
 			try
 			{
+				using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
 				if (cancellationToken == CancellationToken.None)
 				{
-					var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
 					cancellationToken = cts.Token;
 				}
 

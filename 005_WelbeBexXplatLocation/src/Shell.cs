@@ -29,7 +29,8 @@ namespace WelbeBex.Xplat.Location
 				process.Start();
 				process.BeginErrorReadLine();
 
-				var output = process.StandardOutput.ReadToEnd();
+				// Read while the process runs, so the maximum time holds even while it keeps its output open.
+				var outputRead = process.StandardOutput.ReadToEndAsync();
 				if (maximumTime != null)
 				{
 					if (maximumTime.Value.TotalMilliseconds > int.MaxValue)
@@ -38,12 +39,16 @@ namespace WelbeBex.Xplat.Location
 						maximumTime = TimeSpan.FromMilliseconds(int.MaxValue);
 					}
 
-					process.WaitForExit((int) maximumTime.Value.TotalMilliseconds);
+					if (!process.WaitForExit((int) maximumTime.Value.TotalMilliseconds))
+					{
+						process.Kill(true);
+					}
 				}
 				else
 				{
 					process.WaitForExit();
 				}
+				var output = outputRead.Result;
 				logger?.Verbose($"Shell.Execute({info}) exited.");
 
 				return output?.Trim() ?? "";

@@ -30,6 +30,12 @@ namespace WelbeBex.Xplat.Location
 					{
 						if (rawLine.Trim().StartsWith("BSSID", StringComparison.OrdinalIgnoreCase))
 						{
+							// Each access point of the name is a network of its own.
+							if (network.BSSID != null)
+							{
+								network = new WiFiNetwork { SSID = network.SSID };
+								networks.Add(network);
+							}
 							network.BSSID = this.ParseLine(rawLine).value;
 						}
 						else if (rawLine.Trim().StartsWith("Signal", StringComparison.OrdinalIgnoreCase))

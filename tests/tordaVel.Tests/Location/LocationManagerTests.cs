@@ -79,6 +79,14 @@ namespace tordaVel.Tests.Location
 		}
 
 		[Fact]
+		public async Task AScanToolThatHangsIsStoppedAtItsMaximumTime()
+		{
+			var output = await Task.Run(() => Shell.Execute("/bin/sh", "-c \"echo BSS; /usr/bin/sleep 30\"", TimeSpan.FromMilliseconds(500))).WaitAsync(TimeSpan.FromSeconds(10));
+
+			Assert.Equal("BSS", output);
+		}
+
+		[Fact]
 		public async Task AScanThatCannotRunStillAsksByIPAddress()
 		{
 			UseScanTools(null);
