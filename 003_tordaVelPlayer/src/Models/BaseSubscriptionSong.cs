@@ -5,7 +5,7 @@ namespace tordaVel.Player.Models
     public abstract class BaseSubscriptionSong : BaseSubscriptionAudioMedia, ISong
     {
         #region Methods
-        public override string ToString() => $"{GetType().Name}: '{Title}', by {Artist}]";
+        public override string ToString() => $"[{GetType().Name}: '{Title}', by {Artist}]";
         #endregion
 
 

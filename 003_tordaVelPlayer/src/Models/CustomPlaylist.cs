@@ -47,7 +47,7 @@ namespace tordaVel.Player.Models
                     signal.Wait();
                 }
 
-                base.Items = items;
+                base.Items = items ?? new List<IAudioMedia>();
                 return base.Items;
             }
         }

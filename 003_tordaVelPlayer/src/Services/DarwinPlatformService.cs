@@ -47,7 +47,10 @@ namespace tordaVel.Player.Services
             var result = sysctlbyname(property, IntPtr.Zero, intptr, IntPtr.Zero, 0);
             IntPtr UString = Marshal.AllocHGlobal(Marshal.ReadIntPtr(intptr));
             result = sysctlbyname(property, UString, intptr, IntPtr.Zero, 0);
-            return Marshal.PtrToStringAnsi(UString);
+            var value = Marshal.PtrToStringAnsi(UString);
+            Marshal.FreeHGlobal(UString);
+            Marshal.FreeHGlobal(intptr);
+            return value;
         }
     }
 }

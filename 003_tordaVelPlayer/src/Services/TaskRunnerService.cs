@@ -146,16 +146,21 @@ namespace tordaVel.Player.Services
 
                     Log.Info("Created archive file. Uploading...");
                     request.DeviceUDID = this.Settings.DeviceID;
-                    using (var archiveStream = File.OpenRead(archivePath))
+                    try
                     {
-                        var uploadCts = new CancellationTokenSource(TimeSpan.FromMinutes(10)); // We could send a progress callback instead but we're seeing evidence that slow networks can cause long lived progress streams to die on us.
-                        var success = await API.UploadLogsAsync(request, archiveStream, Path.GetFileName(archivePath), uploadCts.Token);
+                        using (var archiveStream = File.OpenRead(archivePath))
+                        {
+                            var uploadCts = new CancellationTokenSource(TimeSpan.FromMinutes(10)); // We could send a progress callback instead but we're seeing evidence that slow networks can cause long lived progress streams to die on us.
+                            var success = await API.UploadLogsAsync(request, archiveStream, Path.GetFileName(archivePath), uploadCts.Token);
 
-                        Log.Info("Upload was " + (success == true ? "successful" : "unsuccessful") + ".");
+                            Log.Info("Upload was " + (success == true ? "successful" : "unsuccessful") + ".");
+                        }
                     }
-
-                    Log.Info("Removing archive file...");
-                    File.Delete(archivePath);
+                    finally
+                    {
+                        Log.Info("Removing archive file...");
+                        File.Delete(archivePath);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -386,7 +391,7 @@ namespace tordaVel.Player.Services
                     Log.Info($"{tag} Player is paused, but according to the schedule it should be playing. It's possible that the player state is currently 'between tracks', so retrying again in {timeToSleep.TotalSeconds} seconds.");
                     await Task.Delay(timeToSleep);
                     // play() will be called again on retry
-                    this.PlayAllForActiveSchedule(true);
+                    await this.PlayAllForActiveSchedule(true);
                 }
             }
             else

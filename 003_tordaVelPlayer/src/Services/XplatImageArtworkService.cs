@@ -157,7 +157,7 @@ namespace tordaVel.Player.Services
                                 source = CacheSource.Storage;
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception ex) when (!(ex is OperationCanceledException))
                         {
                             Log.Error("[Artwork " + cacheKey + "] Couldn't decode artwork from disk cache file. Going to try & delete it.", ex);
 
@@ -203,7 +203,7 @@ namespace tordaVel.Player.Services
                                         artworkData = pictures.FirstOrDefault()?.Data.Data;
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception ex) when (!(ex is OperationCanceledException))
                                 {
                                     Log.Error("[Artwork " + cacheKey + "] Couldn't extract artwork from metadata.", ex);
                                 }
@@ -217,7 +217,7 @@ namespace tordaVel.Player.Services
                                         image = await DecodeImageAtBestSizeAsync(artworkData, squareSize, cancellationToken);
                                         cancellationToken.ThrowIfCancellationRequested();
                                     }
-                                    catch (Exception ex)
+                                    catch (Exception ex) when (!(ex is OperationCanceledException))
                                     {
                                         Log.Error("[Artwork " + cacheKey + "] Couldn't decode artwork extracted from metadata.", ex);
                                     }

@@ -204,6 +204,7 @@ namespace tordaVel.Player.UI.Controllers
         public override void ViewDidUnloadShared()
         {
             this.tordavelLogoImage.Actioned -= this.OnTordaVelLogoActioned;
+            this.dravoLioLogoImage.Actioned -= this.OnOtherLogoActioned;
             this.sellaLorLogoImage.Actioned -= this.OnOtherLogoActioned;
             this.welbeBexLogoImage.Actioned -= this.OnOtherLogoActioned;
             this.superpoweredLogoImage.Actioned -= this.OnOtherLogoActioned;

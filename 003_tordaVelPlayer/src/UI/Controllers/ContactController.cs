@@ -294,8 +294,8 @@ namespace tordaVel.Player.UI.Controllers
                     var builder = new StringBuilder();
                     builder.AppendLine($"Name: {name}<br>");
                     builder.AppendLine($"Email: {email}<br>");
-                    builder.AppendLine($"Company: {company ?? "not supplied"}<br>");
-                    builder.AppendLine($"Store: {store ?? "not supplied"}<br>");
+                    builder.AppendLine($"Company: {(string.IsNullOrEmpty(company) ? "not supplied" : company)}<br>");
+                    builder.AppendLine($"Store: {(string.IsNullOrEmpty(store) ? "not supplied" : store)}<br>");
                     builder.AppendLine($"<p>{message}</p>");
 
                     var api = App.ServiceProvider.GetService<IAPIClient>();

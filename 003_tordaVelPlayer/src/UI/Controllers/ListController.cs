@@ -212,6 +212,7 @@ namespace tordaVel.Player.UI.Controllers
 				To = 1.0,
 				Duration = new Duration(Constants.ViewControllerAnimationDuration)
 			});
+			searchMask.MouseDown -= OnSearchMaskClick;    // Once, however often the field gets the focus
 			searchMask.MouseDown += OnSearchMaskClick;
 		}
 

@@ -171,6 +171,7 @@ namespace tordaVel.Player.UI.Controllers
             modalPlaybackController.ViewWillDisappearShared(false);
             modalPlaybackController.ViewWillDisappearNative(false);
             modalPlaybackFlyout.IsOpen = false;
+            (System.Windows.Window.GetWindow(View.AsNative()) as MetroWindow).Flyouts.Items.Remove(modalPlaybackFlyout);
             modalPlaybackController.ViewDidDisappearShared(false);
             modalPlaybackController.ViewDidDisappearNative(false);
             modalPlaybackController.ViewDidUnloadShared();
@@ -242,7 +243,11 @@ namespace tordaVel.Player.UI.Controllers
             base.ViewDidUnloadShared();
 
             DownloadService.DownloadServiceError -= OnDownloadServiceError;
+            PlaybackEngine.Instance.PlaybackStarted -= OnPlaybackStarted;
             PlaybackEngine.Instance.PlaybackError -= OnPlaybackError;
+            PlaybackEngine.Instance.StateChanged -= OnStateChanged;
+            PlaybackEngine.Instance.ScheduledTimeblockStarted -= OnScheduledTimeblockStarted;
+            PlaybackEngine.Instance.ScheduledTimeblockEnded -= OnScheduledTimeblockEnded;
 
             if (nowPlayingButton != null)
             {

@@ -1217,6 +1217,7 @@ namespace tordaVel.Player.UI.Controllers
         {
             artworkLoadCancellationTokenSource?.Cancel();
             artworkLoadCancellationTokenSource = new CancellationTokenSource();
+            var cancellationToken = artworkLoadCancellationTokenSource.Token;
 
             var artworkSize = (int)Math.Ceiling(Math.Max(coverArtView.Width * HardwareInfo.ScreenDensity, coverArtView.Height * HardwareInfo.ScreenDensity));
 
@@ -1224,8 +1225,8 @@ namespace tordaVel.Player.UI.Controllers
             {
                 try
                 {
-                    var artworkTask = ArtworkService.LoadArtworkAsync<Image>(media, artworkSize, false, artworkLoadCancellationTokenSource.Token);
-                    var blurredArtworkTask = ArtworkService.LoadArtworkAsync(media, artworkSize, 50f, false, artworkLoadCancellationTokenSource.Token);
+                    var artworkTask = ArtworkService.LoadArtworkAsync<Image>(media, artworkSize, false, cancellationToken);
+                    var blurredArtworkTask = ArtworkService.LoadArtworkAsync(media, artworkSize, 50f, false, cancellationToken);
 
                     await Task.WhenAll(artworkTask, blurredArtworkTask);
 

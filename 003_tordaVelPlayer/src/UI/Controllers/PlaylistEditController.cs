@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using WelbeBex.Graphics;
 using WelbeBex.Xplat.UI;
 
@@ -13,8 +14,8 @@ namespace tordaVel.Player.UI.Controllers
             private set;
         }
 
-        public void Finalise() {
-            MediaLibrary.SavePlaylistAsync(Playlist);
+        public Task Finalise() {
+            return MediaLibrary.SavePlaylistAsync(Playlist);
         }
 
     }
