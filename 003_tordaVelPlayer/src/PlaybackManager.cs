@@ -589,10 +589,11 @@ namespace tordaVel.Player
 
 		private IAudioPlayer CreatePlayer(IAudioMedia media)
 		{
+			IAudioPlayer player = null;
 			try
 			{
 				LogInfo("Creating new audio player.");
-				var player = App.ServiceProvider.GetRequiredService<IAudioPlayer>();
+				player = App.ServiceProvider.GetRequiredService<IAudioPlayer>();
 
 				var mediaUrl = media.URL.IsFile
 					? media.URL.LocalPath
@@ -605,6 +606,7 @@ namespace tordaVel.Player
 			catch (Exception ex)
 			{
 				LogError("Failed to create new audio player.", ex);
+				player?.Dispose();
 				return null;
 			}
 		}

@@ -379,7 +379,7 @@ namespace tordaVel.Player.Services {
         }
 
         public async Task LinkNewStoreAsync(string publicName, string headlessAccessCode) {
-            var cancellationToken = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+            using var cancellationToken = new CancellationTokenSource(TimeSpan.FromSeconds(30));
             try {
                 Log.Info("Saving new store to the database...");
                 var apiModelWithID = await this.API.SaveStoreAsync(new API.Models.Store() {

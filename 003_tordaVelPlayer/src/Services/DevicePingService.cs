@@ -38,7 +38,8 @@ namespace tordaVel.Player.Services
 
             try
             {
-                ping.ServerTimestamp = await API.GetServerTimestampAsync(new CancellationTokenSource(TimeSpan.FromSeconds(10)).Token);
+                using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                ping.ServerTimestamp = await API.GetServerTimestampAsync(timeout.Token);
             }
             catch (Exception ex)
             {

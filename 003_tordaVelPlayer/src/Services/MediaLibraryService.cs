@@ -109,7 +109,8 @@ namespace tordaVel.Player.Services
                 var highQualityAudioEnabled = Settings.Configuration?.HighQualityAudioEnabled ?? false;
                 Log.Info($"Syncing the subscription playlists ({availableStorageInBytes:n0} bytes free, high quality audio: {highQualityAudioEnabled})...");
 
-                var playlists = (await API.GetPlaylistsAsync(Settings.DeviceID, availableStorageInBytes, highQualityAudioEnabled, new CancellationTokenSource(TimeSpan.FromMinutes(2)).Token)).ToList();
+                using var timeout = new CancellationTokenSource(TimeSpan.FromMinutes(2));
+                var playlists = (await API.GetPlaylistsAsync(Settings.DeviceID, availableStorageInBytes, highQualityAudioEnabled, timeout.Token)).ToList();
                 var result = await Database.SaveSubscriptionPlaylistsAsync(playlists);
                 IsReady = true;
 

@@ -235,11 +235,15 @@ namespace tordaVel.Player.Services
 
         public Task SetMediaDownloadedAsync(string mediaID) => Task.Run(() =>
         {
-            var row = Connection.Find<MediaRow>(mediaID);
-            if (row != null)
+            var db = Connection;
+            lock (connectionLock)
             {
-                row.IsDownloaded = true;
-                Connection.Update(row);
+                var row = db.Find<MediaRow>(mediaID);
+                if (row != null)
+                {
+                    row.IsDownloaded = true;
+                    db.Update(row);
+                }
             }
         });
 

@@ -31,7 +31,8 @@ namespace tordaVel.Player.Services
         {
             if (nonMandatoryUpdateProcessed) return null;
 
-            var updateInfo = await this.API.GetPlayerUpdateInfoAsync(deviceID, currentRevision, new CancellationTokenSource(TimeSpan.FromSeconds(10)).Token);
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            var updateInfo = await this.API.GetPlayerUpdateInfoAsync(deviceID, currentRevision, timeout.Token);
             return (updateInfo as WindowsPlayerUpdateInfo) is WindowsPlayerUpdateInfo windowsUpdateInfo ? new WindowsUpdateInfo(windowsUpdateInfo) : null;
         }
 

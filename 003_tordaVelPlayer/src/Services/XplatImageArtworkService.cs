@@ -117,7 +117,7 @@ namespace tordaVel.Player.Services
             WelbeBex.Xplat.UI.Image cachedImage = memoryCache.Get(cacheKey);
             if (cachedImage != null)
             {
-                Log.Debug($"[Artwork {cacheKey}] Mem cache hit. Image size: {cachedImage.PixelWidth}x{cachedImage.PixelWidth} (pixels), {cachedImage.Width}x{cachedImage.Width} (scaled), Scale: {cachedImage.Scale}");
+                Log.Debug($"[Artwork {cacheKey}] Mem cache hit. Image size: {cachedImage.PixelWidth}x{cachedImage.PixelHeight} (pixels), {cachedImage.Width}x{cachedImage.Height} (scaled), Scale: {cachedImage.Scale}");
                 return new ArtworkLoadResult<WelbeBex.Xplat.UI.Image>(cachedImage, CacheSource.Memory);
             }
 
@@ -147,7 +147,7 @@ namespace tordaVel.Player.Services
 
                             if (image != null)
                             {
-                                Log.Debug($"[Artwork {cacheKey}] Disk cache hit. Image size: {image.PixelWidth}x{image.PixelWidth} (pixels), {image.Width}x{image.Width} (scaled), Scale: {image.Scale}");
+                                Log.Debug($"[Artwork {cacheKey}] Disk cache hit. Image size: {image.PixelWidth}x{image.PixelHeight} (pixels), {image.Width}x{image.Height} (scaled), Scale: {image.Scale}");
 
                                 if (allowMemoryCaching)
                                 {

@@ -19,6 +19,7 @@ namespace tordaVel.Player.UI.Controllers
     {
         bool viewLoaded;
         bool appeared;
+        Window window;
         ILogger log;
 
         protected ViewController()
@@ -103,9 +104,9 @@ namespace tordaVel.Player.UI.Controllers
                 ViewDidLoadNative();
                 PostViewDidLoadShared();
 
-                var window = Window.GetWindow(this);
+                window = Window.GetWindow(this);
                 if (window != null)
-                    window.Closed += (s, a) => Unload();
+                    window.Closed += OnWindowClosed;
             }
 
             if (!appeared)
@@ -134,11 +135,15 @@ namespace tordaVel.Player.UI.Controllers
             }));
         }
 
+        void OnWindowClosed(object sender, EventArgs e) => Unload();
+
         void Unload()
         {
             if (viewLoaded)
             {
                 viewLoaded = false;
+                if (window != null)
+                    window.Closed -= OnWindowClosed;
                 ViewDidUnloadShared();
                 ViewDidUnloadNative();
             }
