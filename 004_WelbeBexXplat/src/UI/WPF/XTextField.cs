@@ -211,7 +211,7 @@ namespace WelbeBex.Xplat.UI.WPF
 			set
 			{
 				this.textBox.Text = value;
-				if (this.passwordBox.Password != value)    // Set along with the text, unless the text didn't change
+				if (this.passwordBox.Password != value)    // A change of the text has set it already
 					this.passwordBox.Password = value;
 			}
 		}
