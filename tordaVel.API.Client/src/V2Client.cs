@@ -217,7 +217,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["referralCode"] = referralCode;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Affiliate>("getAffiliateByReferralCode", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -228,7 +228,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["affiliate"] = affiliate;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Affiliate>("saveAffiliate", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -246,7 +246,7 @@ namespace tordaVel.API.Client
                includeRelationships.Add("client");
             }
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<ARExperience>>("getAllARExperiences", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -257,7 +257,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["arExperienceID"] = arExperienceID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Uri>("getARExperiencePlayableVideoURL", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -268,7 +268,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["audioMediaID"] = audioMediaID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Boolean>("canAccessAudioMedia", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -387,7 +387,7 @@ namespace tordaVel.API.Client
 
         public async Task<IEnumerable<SongLibraryInfo>> GetAllSongLibraryInfoAsync(RequestContext requestContext = null)
         {
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<SongLibraryInfo>>("getAllSongLibraryInfo", null, requestContext).ConfigureAwait(false);
 
             return result;
@@ -405,7 +405,7 @@ namespace tordaVel.API.Client
 
         public async Task<List<BackgroundLicenseFee>> GetAllBackgroundLicenseFeesAsync(RequestContext requestContext = null)
         {
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<BackgroundLicenseFee>>("getAllBackgroundLicenseFees", null, requestContext).ConfigureAwait(false);
 
             return result;
@@ -419,7 +419,7 @@ namespace tordaVel.API.Client
             methodParameters["seatingCapacity"] = seatingCapacity;
             methodParameters["openDaysPerWeek"] = openDaysPerWeek;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Money>("calculatePPCACafeMonthlyCost", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -449,7 +449,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["subscriptionRegionID"] = subscriptionRegionID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<Channel>>("getAvailableChannelsForRegion", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -483,7 +483,7 @@ namespace tordaVel.API.Client
                includeRelationships.Add("brandCategory");
             }
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<Models.Client>>("getAllClientsNotArchived", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -505,7 +505,7 @@ namespace tordaVel.API.Client
             methodParameters["username"] = username;
             methodParameters["clientUserIDToIgnore"] = clientUserIDToIgnore;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Boolean>("isClientUserAdminUsernameUnique", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -517,7 +517,7 @@ namespace tordaVel.API.Client
             methodParameters["username"] = username;
             methodParameters["clientUserIDToIgnore"] = clientUserIDToIgnore;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Boolean>("isClientUserAppUsernameUnique", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -591,7 +591,7 @@ namespace tordaVel.API.Client
 
         public async Task<ConnectCompetition> GetCurrentConnectCompetitionAsync(RequestContext requestContext = null)
         {
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<ConnectCompetition>("getCurrentConnectCompetition", null, requestContext).ConfigureAwait(false);
 
             return result;
@@ -739,7 +739,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["deviceUDID"] = deviceUDID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<DeviceRebootRequest>("checkForRebootRequest", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -750,7 +750,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["requestID"] = requestID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Boolean>("acknowledgeRebootRequest", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -1178,7 +1178,7 @@ namespace tordaVel.API.Client
             var methodParameters = new Dictionary<string, object>();
             methodParameters["clientID"] = clientID;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<List<Playlist>>("getPlaylistsForChainClient", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -1200,7 +1200,7 @@ namespace tordaVel.API.Client
             methodParameters["playlist"] = playlist;
             methodParameters["songs"] = songs;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Playlist>("savePlaylist", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -1213,7 +1213,7 @@ namespace tordaVel.API.Client
             methodParameters["songs"] = songs;
             methodParameters["sampleSongIDs"] = sampleSongIDs;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<Playlist>("publishPlaylist", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
@@ -1345,7 +1345,7 @@ namespace tordaVel.API.Client
             methodParameters["calculationParameters"] = calculationParameters;
             methodParameters["currencyCode"] = currencyCode;
 
-            // rps method invocation
+            // rpc method invocation
             var result = await this.InvokeMethodAsync<SubscriptionCosts>("calculateSubscriptionCosts", methodParameters, requestContext).ConfigureAwait(false);
 
             return result;
