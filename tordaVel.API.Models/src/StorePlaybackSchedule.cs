@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace tordaVel.API.Models
 {
-    public class TordaVelbackSchedule : Model
+    public class StorePlaybackSchedule : Model
     {
         #region Properties
 
