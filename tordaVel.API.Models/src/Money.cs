@@ -24,10 +24,7 @@ namespace tordaVel.API.Models
 						var currencySymbol = regionInfo.ISOCurrencySymbol;
 						if (!currencyMap.TryGetValue(currencySymbol, out _))
 						{
-							(CultureInfo, RegionInfo) cr;
-							cr.Item1 = culture;
-							cr.Item2 = regionInfo;
-							currencyMap[currencySymbol] = cr;
+							currencyMap[currencySymbol] = (culture, regionInfo);
 						}
 					}
 				}
