@@ -53,11 +53,11 @@ namespace tordaVel.API.Models
 
                     case UserAgentPlatform.Headless:
 
-                        var windows = OperatingSystem?.Trim().ToUpper() ?? "";
+                        var operatingSystem = OperatingSystem?.Trim().ToUpper() ?? "";
                         var device = Device?.Trim().ToUpper() ?? "";
 
 
-                        if (windows.StartsWith("WINDOWS"))
+                        if (operatingSystem.StartsWith("WINDOWS"))
                         {
                             if (!device.Contains("RASPBERRY"))
                             {
@@ -254,10 +254,10 @@ namespace tordaVel.API.Models
                         model.Platform = outputPlatform;
                     } else
                     {
-                        UserAgentPlatform outputPlatform2;
-                        if (model.OperatingSystem != null && Enum.TryParse(model.OperatingSystem.Split(' ')[0].Trim(), true, out outputPlatform2))
+                        UserAgentPlatform operatingSystemPlatform;
+                        if (model.OperatingSystem != null && Enum.TryParse(model.OperatingSystem.Split(' ')[0].Trim(), true, out operatingSystemPlatform))
                         {
-                            model.Platform = outputPlatform2;
+                            model.Platform = operatingSystemPlatform;
                         }
                     }
 
