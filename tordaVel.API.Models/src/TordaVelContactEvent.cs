@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using tordaVel.API.Models;
 using System.Collections.Generic;
 
 namespace tordaVel.API.Models
@@ -15,6 +14,6 @@ namespace tordaVel.API.Models
 
 
         [JsonProperty("properties"), VisibleTo(AppType.PublicWebsite | AppType.Admin)]
-        public System.Collections.Generic.Dictionary<string, string> Properties { get; set; }
+        public Dictionary<string, string> Properties { get; set; }
     }
 }
