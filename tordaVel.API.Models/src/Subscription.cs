@@ -5,7 +5,7 @@ namespace tordaVel.API.Models
 {
     public class Subscription : Model
     {
-        new public static class Relationships
+        public static class Relationships
         {
             public const string Client = "client";
             public const string SubscriptionPlan = "subscriptionPlan";

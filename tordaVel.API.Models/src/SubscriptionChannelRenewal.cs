@@ -5,7 +5,7 @@ namespace tordaVel.API.Models
 {
     public class SubscriptionChannelRenewal : Model
     {
-        new public static class Relationships
+        public static class Relationships
         {
             public const string Subscription = "subscription";
             public const string Channel = "channel";
