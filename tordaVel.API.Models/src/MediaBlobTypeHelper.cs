@@ -16,7 +16,7 @@ namespace tordaVel.API.Models
 				case MediaBlobType.OfferImage: return URLPathPrefix + "/offer-images";
 				case MediaBlobType.ARExperiencePosterImage: return URLPathPrefix + "/ar-experience-poster-images";
 				default:
-					throw new ArgumentOutOfRangeException($"MediaBlobType.URLSubPath() doesn't support type {type}.");
+					throw new ArgumentOutOfRangeException($"MediaBlobType.URLPath() doesn't support type {type}.");
 			}
 		}
 
