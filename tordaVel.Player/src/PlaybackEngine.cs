@@ -424,8 +424,8 @@ namespace tordaVel.Player
 
 			if (currentPlayer != null)
 			{
-				var wasPlaying = !currentPlayer.IsPlaying;
-				LogInfo("Current player status: " + (wasPlaying ? "paused" : "playing") + ". Destroying current/queued players in preparation for restart.");
+				var wasPaused = !currentPlayer.IsPlaying;
+				LogInfo("Current player status: " + (wasPaused ? "paused" : "playing") + ". Destroying current/queued players in preparation for restart.");
 				DestroyPlayer(currentPlayer);
 				DestroyPlayer(queuedPlayer);
 
@@ -440,7 +440,7 @@ namespace tordaVel.Player
 						LogInfo("Trying to seek back to where current item left off before restart.");
 						player.Position = CurrentPosition;
 					}
-					if (wasPlaying)
+					if (wasPaused)
 					{
 						LogInfo("Before restart the player was paused, so re-pause.");
 						PauseImpl();
