@@ -572,7 +572,7 @@ namespace tordaVel.Player
 					if (FavouritesPlaylist.Instance.ContainsItem(item.Media))
 					{
 						favouriteItems.Add(new PlaybackItem(item.Media));
-						var insertionIndex = i + (int)Math.Round((float)(shuffled.Count / 2f));
+						var insertionIndex = i + (int)Math.Round(shuffled.Count / 2f);
 						if (insertionIndex >= shuffled.Count)
 							insertionIndex -= shuffled.Count;
 						insertionIndexes.Add(insertionIndex);
@@ -767,21 +767,21 @@ namespace tordaVel.Player
 
 		private void PauseImpl()
 		{
-			var player1 = currentPlayer;
-			if (player1 != null)
+			var current = currentPlayer;
+			if (current != null)
 			{
 				LogInfo($"Pausing current audio player.");
-				player1.Pause();
+				current.Pause();
 			}
 
-			var player2 = queuedPlayer;
-			if (player2 != null)
+			var queued = queuedPlayer;
+			if (queued != null)
 			{
 				LogInfo($"Pausing queued audio player.");
-				player2.Pause();
+				queued.Pause();
 			}
 
-			if (player1 != null)
+			if (current != null)
 				OnPlaybackPaused();
 			else LogInfo($"No current audio player to pause.");
 		}
