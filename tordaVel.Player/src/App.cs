@@ -225,7 +225,7 @@ namespace tordaVel.Player
         {
             try
             {
-                Process.Start(new ProcessStartInfo(url.AbsoluteUri.ToString()) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(url.AbsoluteUri) { UseShellExecute = true });
             }
             catch
             {
@@ -419,7 +419,7 @@ namespace tordaVel.Player
             log.Info($"OS: {osInfo.Name} {osInfo.Version}");
             log.Info($"Device: {deviceInfo.DeviceDescription}");
             log.Info($"Device ID (UDID): {settings.DeviceID}");
-            log.Info($"Device timezone: {TimeZoneInfo.Local.Id.ToString()}");
+            log.Info($"Device timezone: {TimeZoneInfo.Local.Id}");
             log.Info($"Device time (local): {DateTimeOffset.Now}");
             log.Info($"Device time (UTC): {DateTimeOffset.UtcNow}");
             log.Info($"V2 API URL: {apiClient.BaseURL}");

@@ -30,11 +30,10 @@ namespace tordaVel.Player.Models
         {
             get
             {
-                float downloaded = (float)(Items.Count);
-                float total = downloaded + (float)(UndownloadedItems.Count);
+                float downloaded = Items.Count;
+                float total = downloaded + UndownloadedItems.Count;
 
-                var percent = downloaded / total * 100.0f;
-                return percent;
+                return downloaded / total * 100.0f;
             }
         }
 

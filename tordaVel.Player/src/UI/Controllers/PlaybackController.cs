@@ -417,7 +417,7 @@ namespace tordaVel.Player.UI.Controllers
                 if (view.Width != view.ActualHeight)
                 {
                     view.Width = view.ActualHeight;
-                    BindArtwork((PlaybackEngine.Instance.CurrentMedia));
+                    BindArtwork(PlaybackEngine.Instance.CurrentMedia);
                 }
             });
         }
