@@ -446,7 +446,7 @@ namespace tordaVel.Player.Services {
             LoginAttempt? loginAttempt;
             try {
                 var userAgent = API.UserAgent.Parse();
-                var log = new LoginAttempt() {
+                var attempt = new LoginAttempt() {
                     AppType = AppType.Player,
                     AppVersion = userAgent.AppVersion?.ToString(),
                     Device = userAgent.Device,
@@ -458,10 +458,10 @@ namespace tordaVel.Player.Services {
                     PasswordHash = password,
                 };
                 if (userAgent.OperatingSystem == userAgent.Platform.ToString()) {
-                    log.Platform = userAgent.OperatingSystem;
+                    attempt.Platform = userAgent.OperatingSystem;
                 }
                 Log.Info("Creating user login attempt...");
-                loginAttempt = await this.API.SaveLoginAttemptAsync(log, new CancellationTokenSource(TimeSpan.FromSeconds(10)).Token);
+                loginAttempt = await this.API.SaveLoginAttemptAsync(attempt, new CancellationTokenSource(TimeSpan.FromSeconds(10)).Token);
             }
             catch (Exception exc) {
                 Log.Warning("Failed to create user login attempt. Check exception.", exc);
