@@ -74,12 +74,12 @@ namespace tordaVel.Player.Models
                 {
 					if (PlaybackEngine.Instance.IsReady)
 					{
-						PlaybackEngine.CompressorManager settings = PlaybackEngine.Instance.Compressor;
-						playerDefaults.APIModel.Threshold = CompressorSettingConverter.NativeToApp(settings.GetNativeDefaultValue(CompressorSetting.Threshold), settings.GetNativeValueRange(CompressorSetting.Threshold));
-						playerDefaults.APIModel.Ratio = CompressorSettingConverter.NativeToApp(settings.GetNativeDefaultValue(CompressorSetting.Ratio), settings.GetNativeValueRange(CompressorSetting.Ratio));
-						playerDefaults.APIModel.Attack = CompressorSettingConverter.NativeToApp(settings.GetNativeDefaultValue(CompressorSetting.Attack), settings.GetNativeValueRange(CompressorSetting.Attack));
-						playerDefaults.APIModel.Release = CompressorSettingConverter.NativeToApp(settings.GetNativeDefaultValue(CompressorSetting.Release), settings.GetNativeValueRange(CompressorSetting.Release));
-						playerDefaults.APIModel.OutputGain = CompressorSettingConverter.NativeToApp(settings.GetNativeDefaultValue(CompressorSetting.OutputGain), settings.GetNativeValueRange(CompressorSetting.OutputGain));
+						PlaybackEngine.CompressorManager compressor = PlaybackEngine.Instance.Compressor;
+						playerDefaults.APIModel.Threshold = CompressorSettingConverter.NativeToApp(compressor.GetNativeDefaultValue(CompressorSetting.Threshold), compressor.GetNativeValueRange(CompressorSetting.Threshold));
+						playerDefaults.APIModel.Ratio = CompressorSettingConverter.NativeToApp(compressor.GetNativeDefaultValue(CompressorSetting.Ratio), compressor.GetNativeValueRange(CompressorSetting.Ratio));
+						playerDefaults.APIModel.Attack = CompressorSettingConverter.NativeToApp(compressor.GetNativeDefaultValue(CompressorSetting.Attack), compressor.GetNativeValueRange(CompressorSetting.Attack));
+						playerDefaults.APIModel.Release = CompressorSettingConverter.NativeToApp(compressor.GetNativeDefaultValue(CompressorSetting.Release), compressor.GetNativeValueRange(CompressorSetting.Release));
+						playerDefaults.APIModel.OutputGain = CompressorSettingConverter.NativeToApp(compressor.GetNativeDefaultValue(CompressorSetting.OutputGain), compressor.GetNativeValueRange(CompressorSetting.OutputGain));
 						playerDefaultsLoaded = true;
 					}
 				}
