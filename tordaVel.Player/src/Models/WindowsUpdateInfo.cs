@@ -33,6 +33,6 @@ namespace tordaVel.Player.Models
         /// Store or Google Play Store link, direct link to an .exe installer or some
         /// equivalent.
         /// </summary>
-        public Uri DownloadURL => ((PlayerUpdateInfo)APIModel).DownloadURL;
+        public Uri DownloadURL => APIModel.DownloadURL;
     }
 }
