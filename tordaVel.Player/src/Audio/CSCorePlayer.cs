@@ -42,11 +42,11 @@ namespace tordaVel.Player.Audio
             {
                 // This block inside the 'if' is needed because of changes to track duration that can't/shouldn't be anticipated via events.
                 // There's probably a better way.
-                TimeSpan previousDuration = this.Duration;
-                if (previousDuration != lastDuration)
+                TimeSpan currentDuration = this.Duration;
+                if (currentDuration != lastDuration)
                 {
-                    volumeRampManager.Rebind(previousDuration.TotalSeconds);
-                    lastDuration = previousDuration;
+                    volumeRampManager.Rebind(currentDuration.TotalSeconds);
+                    lastDuration = currentDuration;
                 }
 
                 var volume = volumeRampManager.VolumeAtPosition(position.TotalSeconds);
