@@ -33,7 +33,7 @@ namespace tordaVel.Player.Services
 
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
             var updateInfo = await this.API.GetPlayerUpdateInfoAsync(deviceID, currentRevision, timeout.Token);
-            return (updateInfo as WindowsPlayerUpdateInfo) is WindowsPlayerUpdateInfo windowsUpdateInfo ? new WindowsUpdateInfo(windowsUpdateInfo) : null;
+            return updateInfo is WindowsPlayerUpdateInfo windowsUpdateInfo ? new WindowsUpdateInfo(windowsUpdateInfo) : null;
         }
 
         public async Task<bool> ProcessUpdateAsync(IUpdateInfo updateInfo)
