@@ -43,13 +43,13 @@ namespace tordaVel.Player.Services
         /// <returns>string</returns>
         public static string GetSystemProperty(string property)
         {
-            IntPtr intptr = Marshal.AllocHGlobal(IntPtr.Size);
-            var result = sysctlbyname(property, IntPtr.Zero, intptr, IntPtr.Zero, 0);
-            IntPtr UString = Marshal.AllocHGlobal(Marshal.ReadIntPtr(intptr));
-            result = sysctlbyname(property, UString, intptr, IntPtr.Zero, 0);
-            var value = Marshal.PtrToStringAnsi(UString);
-            Marshal.FreeHGlobal(UString);
-            Marshal.FreeHGlobal(intptr);
+            IntPtr length = Marshal.AllocHGlobal(IntPtr.Size);
+            var result = sysctlbyname(property, IntPtr.Zero, length, IntPtr.Zero, 0);
+            IntPtr buffer = Marshal.AllocHGlobal(Marshal.ReadIntPtr(length));
+            result = sysctlbyname(property, buffer, length, IntPtr.Zero, 0);
+            var value = Marshal.PtrToStringAnsi(buffer);
+            Marshal.FreeHGlobal(buffer);
+            Marshal.FreeHGlobal(length);
             return value;
         }
     }
