@@ -96,13 +96,13 @@ namespace tordaVel.Player.Services
 
 		private byte[] DoCryptoTransform(byte[] buffer, ICryptoTransform transform)
 		{
-			var cryptoStream = new MemoryStream();
-			using (var cs = new CryptoStream(cryptoStream, transform, CryptoStreamMode.Write))
+			var output = new MemoryStream();
+			using (var cryptoStream = new CryptoStream(output, transform, CryptoStreamMode.Write))
 			{
-				cs.Write(buffer, 0, buffer.Length);
+				cryptoStream.Write(buffer, 0, buffer.Length);
 			}
 
-			return cryptoStream.ToArray();
+			return output.ToArray();
 		}
 
 		bool? IDeviceSettingsProvider.GetBool(string key, bool? defaultValue)
