@@ -36,7 +36,7 @@ namespace tordaVel.Player.UI.Controllers
                 VerticalAlignment = System.Windows.VerticalAlignment.Stretch,
                 Margin = new System.Windows.Thickness(15, 15, 15, 15)
             };
-            ((System.Windows.Controls.Panel)View.AsNative<XContainerView>()).Children.Add(layout);
+            View.AsNative<XContainerView>().Children.Add(layout);
 
             this.tordavelLogoImage.AsNative<XImageButton>(view =>
             {

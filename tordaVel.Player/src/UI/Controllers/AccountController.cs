@@ -17,7 +17,7 @@ namespace tordaVel.Player.UI.Controllers
             base.ViewDidLoadNative();
 
             this.layout = new StackPanel { Orientation = Orientation.Vertical, Margin = new Thickness(15, 15, 15, 15) };
-            ((System.Windows.Controls.Panel)View.AsNative<XContainerView>()).Children.Add(this.layout);
+            View.AsNative<XContainerView>().Children.Add(this.layout);
 
             if (Settings.Configuration.SignOutEnabled)
             { 
