@@ -172,7 +172,7 @@ namespace tordaVel.Player.UI.Controllers
 
         protected IPlatformService Platform => Once<IPlatformService>.Get(() => (IPlatformService)App.ServiceProvider.GetService(typeof(IPlatformService)));
 
-        protected static WelbeBex.Graphics.Icons.XIconService Icon => Once<WelbeBex.Graphics.Icons.XIconService>.Get(() => ((WelbeBex.Graphics.Icons.XIconService)App.ServiceProvider.GetService(typeof(WelbeBex.Graphics.Icons.XIconService))));
+        protected static WelbeBex.Graphics.Icons.XIconService Icon => Once<WelbeBex.Graphics.Icons.XIconService>.Get(() => (WelbeBex.Graphics.Icons.XIconService)App.ServiceProvider.GetService(typeof(WelbeBex.Graphics.Icons.XIconService)));
 
         public void PushPlaybackController(bool animated)
         {
