@@ -74,7 +74,7 @@ namespace tordaVel.Player.UI.Controllers
 			base.ViewDidLoadNative();
 			loadSpinner.AsNative<XSpinner>(delegate(XSpinner view)
 			{
-				View.AsNative<XContainerView>(null).Children.Add(view);
+				View.AsNative<XContainerView>().Children.Add(view);
 			});
 			IView listHeaderAccessoryView = this.ListHeaderAccessoryView;
 			if (this.IsSearchable || listHeaderAccessoryView != null)
@@ -85,11 +85,11 @@ namespace tordaVel.Player.UI.Controllers
 					HorizontalAlignment = HorizontalAlignment.Stretch,
 					Background = (SolidColorBrush)BrandColour.DarkGrey
 				};
-				listView.HeaderView = this.CreateView<XContainerView>(XContainerView =>
+				listView.HeaderView = this.CreateView<XContainerView>(view =>
 				{
-					XContainerView.Height = 0;
+					view.Height = 0;
 
-					XContainerView.Children.Add(listHeader);
+					view.Children.Add(listHeader);
 				});
 				if (this.IsSearchable)
 				{
@@ -107,49 +107,49 @@ namespace tordaVel.Player.UI.Controllers
 						Width = new GridLength(0.0, GridUnitType.Auto)
 					});
 					listHeader.Children.Add(searchLayout);
-					listView.HeaderView.AsNative(null).Height += searchLayout.Height;
-					searchField = this.CreateView<XTextField>(XTextField =>
+					listView.HeaderView.AsNative().Height += searchLayout.Height;
+					searchField = this.CreateView<XTextField>(view =>
 					{
-						XTextField.Margin = new Thickness(8.0);
-						XTextField.BorderWidth = 0f;
-						XTextField.CornerRadius = 7f;
-						XTextField.Font = BrandFont.ProximaNovaRegular(15f);
-						XTextField.PlaceholderText = Strings.SearchFieldPlaceholder;
-						XTextField.GotFocus += OnSearchFieldGotFocus;
-						XTextField.TextChanged += OnSearchFieldTextChanged;
-						XTextField.LostFocus += OnSearchFieldLostFocus;
-						searchLayout.Children.Add(XTextField);
-						Grid.SetColumn(XTextField, 0);
+						view.Margin = new Thickness(8.0);
+						view.BorderWidth = 0f;
+						view.CornerRadius = 7f;
+						view.Font = BrandFont.ProximaNovaRegular(15f);
+						view.PlaceholderText = Strings.SearchFieldPlaceholder;
+						view.GotFocus += OnSearchFieldGotFocus;
+						view.TextChanged += OnSearchFieldTextChanged;
+						view.LostFocus += OnSearchFieldLostFocus;
+						searchLayout.Children.Add(view);
+						Grid.SetColumn(view, 0);
 					});
-					searchCancelButton = this.CreateView<XTextButton>(XTextButton =>
+					searchCancelButton = this.CreateView<XTextButton>(view =>
 					{
-						XTextButton.Margin = new Thickness(0.0, 0.0, 8.0, 0.0);
-						XTextButton.BorderWidth = 0f;
-						XTextButton.BackgroundColour = Colour.Transparent;
-						XTextButton.HighlightedBackgroundColour = Colour.Transparent;
-						XTextButton.TextColour = Colour.White;
-						XTextButton.HighlightedTextColour = BrandColour.Pink;
-						XTextButton.Text = Strings.CancelButtonLabel;
-						XTextButton.Visibility = Visibility.Collapsed;
-						XTextButton.Actioned += OnSearchCancelButtonActioned;
-						searchLayout.Children.Add(XTextButton);
-						Grid.SetColumn(XTextButton, 1);
+						view.Margin = new Thickness(0.0, 0.0, 8.0, 0.0);
+						view.BorderWidth = 0f;
+						view.BackgroundColour = Colour.Transparent;
+						view.HighlightedBackgroundColour = Colour.Transparent;
+						view.TextColour = Colour.White;
+						view.HighlightedTextColour = BrandColour.Pink;
+						view.Text = Strings.CancelButtonLabel;
+						view.Visibility = Visibility.Collapsed;
+						view.Actioned += OnSearchCancelButtonActioned;
+						searchLayout.Children.Add(view);
+						Grid.SetColumn(view, 1);
 					});
 				}
 
 				if (listHeaderAccessoryView != null)
 				{
-					listHeader.Children.Add(listHeaderAccessoryView.AsNative(null));
-					listView.HeaderView.AsNative(null).Height += listHeaderAccessoryView.Height;
+					listHeader.Children.Add(listHeaderAccessoryView.AsNative());
+					listView.HeaderView.AsNative().Height += listHeaderAccessoryView.Height;
 				}
 			}
 			listView.AsNative((FrameworkElement view) =>
 			{
-				View.AsNative<XContainerView>(null).Children.Add(view);
+				View.AsNative<XContainerView>().Children.Add(view);
 			});
 			noDataLabel.AsNative((FrameworkElement view) =>
 			{
-				View.AsNative<XContainerView>(null).Children.Add(view);
+				View.AsNative<XContainerView>().Children.Add(view);
 			});
 		}
 
@@ -191,11 +191,11 @@ namespace tordaVel.Player.UI.Controllers
 		{
 			if (this.searchMask == null)
 			{
-				searchMask = this.CreateView<XContainerView>(XContainerView =>
+				searchMask = this.CreateView<XContainerView>(view =>
 				{
-					XContainerView.Margin = new Thickness(0.0, searchLayout.ActualHeight, 0.0, 0.0);
-					XContainerView.BackgroundColour = Colour.Black.WithAlpha(0.8);
-					View.AsNative<XContainerView>(null).Children.Add(XContainerView);
+					view.Margin = new Thickness(0.0, searchLayout.ActualHeight, 0.0, 0.0);
+					view.BackgroundColour = Colour.Black.WithAlpha(0.8);
+					View.AsNative<XContainerView>().Children.Add(view);
 				});
 			}
 			if (this.searchController == null)
@@ -204,7 +204,7 @@ namespace tordaVel.Player.UI.Controllers
 
 				searchMask.Children.Add(searchController);
 			}
-			searchCancelButton.AsNative(null).Visibility = Visibility.Visible;
+			searchCancelButton.AsNative().Visibility = Visibility.Visible;
 			searchMask.Opacity = 0.0;
 			searchMask.Visibility = Visibility.Visible;
 			searchMask.BeginAnimation(UIElement.OpacityProperty, new System.Windows.Media.Animation.DoubleAnimation
@@ -231,9 +231,9 @@ namespace tordaVel.Player.UI.Controllers
 				searchMask.Visibility = Visibility.Collapsed;
 			});
 			searchField.Text = "";
-			searchField.AsNative(null).MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Down));
+			searchField.AsNative().MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Down));
 
-			searchCancelButton.AsNative(null).Visibility = Visibility.Collapsed;
+			searchCancelButton.AsNative().Visibility = Visibility.Collapsed;
 
 			searchMask.Children.Remove(searchController);
 
@@ -248,9 +248,9 @@ namespace tordaVel.Player.UI.Controllers
 		public override void ViewDidLoadShared()
 		{
 			base.ViewDidLoadShared();
-			View.BackgroundColour = IHardwareInfo_Extensions.IsPhone(HardwareInfo) ? BrandColour.DarkGrey : BrandColour.MediumGrey;
+			View.BackgroundColour = HardwareInfo.IsPhone() ? BrandColour.DarkGrey : BrandColour.MediumGrey;
 			loadSpinner = this.CreateView<Spinner>(null);
-			listView = this.CreateView<ListView>(ListView =>
+			listView = this.CreateView<ListView>(view =>
 			{
 			});
 			noDataLabel = this.CreateView<Label>((Label view) =>
