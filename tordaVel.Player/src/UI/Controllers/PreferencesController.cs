@@ -30,9 +30,6 @@ namespace tordaVel.Player.UI.Controllers
         {
             Title = Strings.PreferencesControllerTitle;
             hasAdvertisements = Account.Configuration.HasAdvertisements;
-            crossFadeSection = 0;
-            volumeLevellingSection = 1;
-            compressorSettingsSection = 2;
         }
 
         public override void ViewDidLoadShared()
