@@ -53,9 +53,9 @@ namespace WelbeBex.Xplat.UI.WPF
         /// <returns></returns>
         public Color ContrastingBlackOrWhite(Color color)
         {
-            var red = (float)(color.R / 255f);
-            var green = (float)(color.G / 255f);
-            var blue = (float)(color.B / 255f);
+            var red = color.R / 255f;
+            var green = color.G / 255f;
+            var blue = color.B / 255f;
             var bright = 1 - (0.299 * red + 0.587 * green + 0.114 * blue);
             if (bright < 0.5)
                 return Colors.Black;
