@@ -18,8 +18,7 @@ namespace WelbeBex.Xplat.Location
 
 		public async Task<Location> RequestLocationAsync()
 		{
-			var output = await this.RequestLocationAsync(CancellationToken.None);
-			return output;
+			return await this.RequestLocationAsync(CancellationToken.None);
 		}
 
 		public async Task<Location> RequestLocationAsync(CancellationToken cancellationToken)
@@ -32,8 +31,7 @@ namespace WelbeBex.Xplat.Location
 					cancellationToken = cts.Token;
 				}
 
-				var location = this.provider.RequestLocationAsync(cancellationToken);
-				var result = await location;
+				var result = await this.provider.RequestLocationAsync(cancellationToken);
 				if (result != null)
 				{
 					var tenMinutesAgo = DateTimeOffset.UtcNow.Subtract(TimeSpan.FromMinutes(10));
