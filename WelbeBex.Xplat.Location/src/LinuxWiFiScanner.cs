@@ -42,15 +42,15 @@ namespace WelbeBex.Xplat.Location
 						try
 						{
 							var output = Shell.Execute("sudo", $"iw dev \"{wifiInterface.Replace("\"", "")}\" scan", TimeSpan.FromSeconds(10), logger);
-							foreach (var trimmed in output.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
+							foreach (var rawLine in output.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
 							{
-								var line = trimmed.Trim();
-								if (trimmed.StartsWith("BSS ", StringComparison.OrdinalIgnoreCase))
+								var line = rawLine.Trim();
+								if (rawLine.StartsWith("BSS ", StringComparison.OrdinalIgnoreCase))
 								{
 									network = new WiFiNetwork();
 									networks.Add(network);
 
-									var tokens = trimmed.Substring("BSS ".Length).Split(':').Take(6).ToArray();
+									var tokens = rawLine.Substring("BSS ".Length).Split(':').Take(6).ToArray();
 									tokens[5] = tokens[5].Substring(0, 2);
 									network.BSSID = string.Join(":", tokens);
 								}
