@@ -99,7 +99,7 @@ namespace WelbeBex.Xplat.Location
 					}
 					else
 					{
-						this.Logger.Error($"Failed to load location via Google Geolocation API. Reponse: {obj}");
+						this.Logger.Error($"Failed to load location via Google Geolocation API. Response: {obj}");
 					}
 				}
 				catch (Exception e) when (!(e is OperationCanceledException))
