@@ -13,7 +13,7 @@ namespace WelbeBex.Xplat.Location
 
 		public async Task<List<WiFiNetwork>> ScanAsync(ILogger logger, CancellationToken cancellationToken)
 		{
-			var networks = await Task.Run<List<WiFiNetwork>>(() =>
+			return await Task.Run<List<WiFiNetwork>>(() =>
 			{
 				var networks = new List<WiFiNetwork>();
 
@@ -88,7 +88,6 @@ namespace WelbeBex.Xplat.Location
 
 				return networks;
 			});
-			return networks;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace WelbeBex.Xplat.Location
 
 		public async Task<List<WiFiNetwork>> ScanAsync(ILogger logger, CancellationToken cancellationToken)
 		{
-			var networks = await Task.Run<List<WiFiNetwork>>(() =>
+			return await Task.Run<List<WiFiNetwork>>(() =>
 			{
 				var networks = new List<WiFiNetwork>();
 
@@ -60,7 +60,6 @@ namespace WelbeBex.Xplat.Location
 				}
 				return networks;
 			});
-			return networks;
 		}
 
 		private (string key, string value) ParseLine(string line)
