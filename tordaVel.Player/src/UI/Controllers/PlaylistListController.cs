@@ -147,7 +147,7 @@ public partial class PlaylistListController : ListController<IPlaylist>, ISortab
 			var playlist = Data[rowPath.Row];
 			if (playlist is PlayAllPlaylist || (playlist is SubscriptionPlaylist && ((SubscriptionPlaylist)playlist).IsAggregate))
 			{
-				if(PlaybackEngine.Instance.CurrentPlaylist?.Key != "PlayAllPlaylist" || !PlaybackEngine.Instance.IsPlaying)
+				if(PlaybackEngine.Instance.CurrentPlaylist?.Key != PlayAllPlaylist.PlayAllPlaylistKey || !PlaybackEngine.Instance.IsPlaying)
 				{
 					var nowPlaying = new NowPlayingPlaylist(playlist.Name, playlist.Items, Settings.RepeatEnabled, true, playlist is PlayAllPlaylist);
 					PlaybackEngine.Instance.SetPlaylist(nowPlaying, null, true, false);
