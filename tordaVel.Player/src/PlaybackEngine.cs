@@ -1165,7 +1165,7 @@ namespace tordaVel.Player
 				{
 					if (item is ISong song)
 					{
-						upcomingSongs.Add((song, playlistForNextItem is PlayAllPlaylist ? "All Songs" : playlistForNextItem.Name, null));
+						upcomingSongs.Add((song, playlistForNextItem is PlayAllPlaylist ? Strings.PlayAll : playlistForNextItem.Name, null));
 						if (upcomingSongs.Count >= maximum) break;
 					}
 				}
